@@ -1,0 +1,361 @@
+using Android.App;
+using Android.Content;
+using Android.OS;
+using Android.Views;
+using Android.Views.InputMethods;
+using Android.Widget;
+using FenviTra.Android.Activities.AddNote;
+using FenviTra.Android.Fragments.Base;
+using FenviTra.Android.Fragments.ReloadingOverview;
+using FenviTra.Poco.Models;
+using FenviTra.Shared.Service;
+using Mobile.Extensions.Android.Adapters;
+using Mobile.Extensions.Android.Extensions;
+using Newtonsoft.Json;
+using Plugin.Settings;
+using System;
+using System.Linq;
+
+namespace FenviTra.Android.Fragments.Notes
+{
+    /// <summary>
+    /// Screen listing the user's reloading notes. It is either narrowed to one caliber handed over
+    /// through the "NotesFilter" setting or shows all notes, and text search runs over the loaded
+    /// list. Guests get the login warning instead of the list.
+    /// </summary>
+    public class NotesFragment
+        : BaseFragment
+    {
+
+        #region Members
+
+        CustomListAdapter<UserNoteViewModel> _adapter;
+
+        CaliberRecord _caliberFilter;
+
+        #endregion
+
+        #region Properties
+
+        ImageButton btnMenu { get; set; }
+
+        ImageButton btnBack { get; set; }
+
+        ImageButton btnAdd { get; set; }
+
+        ListView lvNotes { get; set; }
+
+        EditText txtSearch { get; set; }
+
+        RelativeLayout rlFiltered { get; set; }
+
+        Button btnClear { get; set; }
+
+        TextView lblFilteredCaliber { get; set; }
+
+        RelativeLayout rlLoginWarning { get; set; }
+
+        #endregion
+
+        #region Methods
+
+        public override void OnCreate(Bundle savedInstanceState)
+        {
+            base.OnCreate(savedInstanceState);
+        }
+
+        public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
+        {
+            var view = inflater.Inflate(Resource.Layout.fragment_notes, null);
+
+            this.PopulateViewProperties(view);
+
+            return view;
+        }
+
+        public override void OnViewCreated(View view, Bundle savedInstanceState)
+        {
+            _caliberFilter = new CaliberRecord();
+
+            // The new CaliberRecord above is always replaced here. An empty or missing setting
+            // deserializes to null, which GetData treats as "no caliber filter".
+            _caliberFilter = JsonConvert.DeserializeObject<CaliberRecord>(CrossSettings.Current.GetValueOrDefault("NotesFilter", "", null));
+
+            AddMenuClickEvent();
+
+            AddBackClickEvent();
+
+            AddAddClickEvent();
+
+            AddClearClick();
+
+            // Only registered users get data, list clicks and search, so for guests _adapter stays
+            // null and Filter returns early.
+            if (ServiceApi.RegisteredUser())
+            {
+                txtSearch.Visibility = ViewStates.Visible;
+
+                GetData();
+                AddListClickEvent();
+
+                SetupSearch();
+                return;
+            }
+
+            rlLoginWarning.Visibility = ViewStates.Visible;
+        }
+
+        /// <summary>
+        /// Loads either all notes or the notes for _caliberFilter. The progress dialog is hidden
+        /// only in the success callback, and error handling is left to HandleError.
+        /// </summary>
+        void GetData()
+        {
+            ShowProgressDialog(true);
+
+            if (_caliberFilter == null)
+            {
+                var notesTask = new ServiceApi(false).GetAllUserNotes();
+
+                notesTask.HandleError(ProgressDialogActivity);
+
+                notesTask.OnSucess(ProgressDialogActivity, response =>
+                {
+                    var notes = response.Result;
+                    ListSetup(notes);
+                    HideProgressDialog();
+                });
+            }
+            else
+            {
+                // The stored filter is blanked once it has been used, so the next time this screen
+                // is created it opens unfiltered unless the setting is written again.
+                CrossSettings.Current.AddOrUpdateValue("NotesFilter", "", null);
+
+
+                rlFiltered.Visibility = ViewStates.Visible;
+                lblFilteredCaliber.Text = "Filtered by: " + _caliberFilter.Name;
+                // While filtered, the menu button is swapped for a back button that returns to
+                // ReloadingOverviewFragment.
+                btnMenu.Visibility = ViewStates.Gone;
+                btnBack.Visibility = ViewStates.Visible;
+
+                var notesTask =
+                new ServiceApi(false).GetUserNotesByCaliber(_caliberFilter.Id);
+
+                notesTask.HandleError(ProgressDialogActivity);
+
+                notesTask.OnSucess(ProgressDialogActivity, response =>
+                {
+                    var notes = response.Result;
+                    ListSetup(notes);
+                    HideProgressDialog();
+                });
+            }
+
+        }
+
+        void AddClearClick()
+        {
+            btnClear.Click += (sender, e) =>
+            {
+                // This runs only while a filter is active. The filter is nulled before GetData so
+                // the reload takes the unfiltered branch.
+                if (_caliberFilter != null)//filter was added
+                {
+                    CrossSettings.Current.AddOrUpdateValue("CaliberId", _caliberFilter.Id, null);
+
+                    _caliberFilter = null;
+
+                    GetData();
+
+                    rlFiltered.Visibility = ViewStates.Gone;
+
+                }
+            };
+        }
+
+        /// <summary>
+        /// The adapter is created once and reused on later loads. Its Items list is replaced and
+        /// the change is announced, which keeps ItemClick and Filter working against _adapter.
+        /// </summary>
+        void ListSetup(System.Collections.Generic.List<UserNoteViewModel> notes)
+        {
+            if (_adapter == null)
+            {
+                _adapter = new CustomListAdapter<UserNoteViewModel>(notes,getView: GetView);
+                _adapter.NoContentText = "No Notes yet.";
+                _adapter.Items = notes;
+                lvNotes.Adapter = _adapter;
+            }
+            else
+            {
+                _adapter.Items = notes;
+
+                _adapter.NotifyDataSetChanged();
+
+                lvNotes.Adapter = _adapter;
+            }
+        }
+
+        /// <summary>
+        /// Recycled rows from convertView skip inflation and font setup, so every field on the row
+        /// must be set on each call.
+        /// </summary>
+        private View GetView(UserNoteViewModel item, int position, View convertView, ViewGroup parent)
+        {
+            View view = convertView;
+
+            if (view == null)
+            {
+                //we must inflate view
+                view = Activity.LayoutInflater.Inflate(Resource.Layout.list_item_notes, null);
+
+                (view as ViewGroup).SetViewFont();
+            }
+
+            //now we can set view
+            view.FindViewById<TextView>(Resource.Id.lblDate).Text = item.DateCreatedUtc.ToLocalTime().ToString("MM/dd/yyyy h:mm tt");
+
+            view.FindViewById<TextView>(Resource.Id.lblCaliber).Text = item.CaliberName;
+
+            view.FindViewById<TextView>(Resource.Id.lblNote).Text = item.TextEntry;
+
+            return view;
+        }
+
+        void AddListClickEvent()
+        {
+            lvNotes.ItemClick += (sender, e) =>
+            {
+                // The position indexes the current Items, which may be a search result, not
+                // AllItems.
+                var selectedItem = _adapter.Items[e.Position];
+
+                var intent = new Intent(Activity, typeof(AddNoteActivity));
+
+                intent.PutExtra("SelectedNote", selectedItem.Id);
+
+                // Request code 0 is what OnActivityResult checks before it reloads.
+                StartActivityForResult(intent, 0);
+            };
+        }
+
+        void AddAddClickEvent()
+        {
+            btnAdd.Click += (sender, e) =>
+            {
+                if (ServiceApi.RegisteredUser())
+                {
+                    Intent intent = new Intent(Activity, typeof(AddNoteActivity));
+
+                    // With a caliber filter active, the new note is prefilled with that caliber's
+                    // name and id.
+                    if (_caliberFilter != null)
+                    {
+                        intent.PutExtra("CaliberName", _caliberFilter.Name);
+
+                        intent.PutExtra("CaliberId", _caliberFilter.Id);
+
+                    }
+
+                    StartActivityForResult(intent, 0);
+                    return;
+                }
+
+                var builder = new AlertDialog.Builder(Activity);
+                builder.SetTitle("Add Note");
+                builder.SetMessage("This feature is only for registered users. Would you like to login?");
+                builder.SetPositiveButton("OK", (s2, e2) =>
+                {
+                    // Choosing OK on the login prompt calls Logout.
+                    Logout();
+                });
+                builder.SetNegativeButton("Cancel", (s2, e2) => { });
+                builder.Show();
+            };
+        }
+
+
+
+        void AddBackClickEvent()
+        {
+            btnBack.Click += (sender, e) =>
+            {
+                var fragment = new ReloadingOverviewFragment();
+
+                FragmentManager.BeginTransaction()
+                                        .Replace(Resource.Id.flFragmentContainer, fragment)
+                                        .Commit();
+            };
+        }
+
+        void AddMenuClickEvent()
+        {
+            btnMenu.Click += (sender, e) =>
+            {
+                var mainActivity = Activity as MainActivity;
+
+                var menu = mainActivity.flMenuContainer;
+
+                mainActivity.dlDrawer.OpenDrawer(menu);
+            };
+        }
+
+
+
+        void SetupSearch()
+        {
+            txtSearch.TextChanged += (sender, e) =>
+            {
+                Filter();
+            };
+
+            txtSearch.EditorAction += (sender, e) =>
+            {
+                InputMethodManager imm = (InputMethodManager)Activity.GetSystemService(Context.InputMethodService);
+                imm.HideSoftInputFromWindow(txtSearch.WindowToken, 0);
+            };
+        }
+
+        /// <summary>
+        /// The search is case-insensitive and matches on caliber name or note text. An empty box
+        /// restores AllItems.
+        /// </summary>
+        void Filter()
+        {
+            if (_adapter == null)
+                return;
+
+            if (string.IsNullOrEmpty(txtSearch.Text))
+                _adapter.Items = _adapter.AllItems;
+            else
+            {
+                var searchText = txtSearch.Text.ToLower();
+
+                // Both CaliberName and TextEntry are lowercased without a null check, so either
+                // being null throws here.
+                _adapter.Items = _adapter.AllItems.Where(m => m.CaliberName.ToLower().Contains(searchText) ||
+                                                              m.TextEntry.ToLower().Contains(searchText))
+                                                  .ToList();
+            }
+
+            _adapter.NotifyDataSetChanged();
+        }
+
+        /// <summary>
+        /// The list reloads only after the editor returns Result.Ok on request 0. Cancelling keeps
+        /// the current list and any search text.
+        /// </summary>
+        public override void OnActivityResult(int requestCode, Result resultCode, Intent data)
+        {
+            // A reload replaces Items with fresh data, so search results shown before the reload
+            // are dropped even though the text is still in the box.
+            if (requestCode == 0 && resultCode == Result.Ok)
+                GetData();
+        }
+
+        #endregion
+
+    }
+}
