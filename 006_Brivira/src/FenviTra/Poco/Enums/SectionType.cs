@@ -1,0 +1,13 @@
+namespace FenviTra.Poco.Enums
+{
+    public enum SectionType
+    {
+        Pdf,
+        PdfCollection,
+        ReloadingData,
+        BulletGuide,
+        CartridgeGuide,
+        EmbeddedPdf,
+        GunGuide
+    }
+}

@@ -1,0 +1,12 @@
+namespace FenviTra.Poco.Enums
+{
+    public enum ShootingApplicationType
+    {
+        TARGET,
+        STEEL_PLATE,
+        BULLET,
+        CALIBRATION,
+        VARMINT,
+        SPELLS
+    }
+}

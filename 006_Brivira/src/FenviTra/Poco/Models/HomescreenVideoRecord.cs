@@ -1,0 +1,7 @@
+namespace FenviTra.Poco.Models
+{
+    public class HomescreenVideoRecord
+    {
+        public string Url { get; set; }
+    }
+}

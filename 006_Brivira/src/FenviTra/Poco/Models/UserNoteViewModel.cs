@@ -1,0 +1,13 @@
+using System;
+
+namespace FenviTra.Poco.Models
+{
+    public class UserNoteViewModel
+    {
+        public string Id { get; set; }
+        public string CaliberId { get; set; }
+        public string CaliberName { get; set; }
+        public string TextEntry { get; set; }
+        public DateTime DateCreatedUtc { get; set; }
+    }
+}

@@ -1,0 +1,10 @@
+using FenviTra.Poco.Models;
+
+namespace FenviTra.Shared.Models
+{
+    public class BulletGuideListItem
+    {
+        public string Header { get; set; }
+        public BulletGuideCaliberRecord BulletGuideCaliberRecord { get; set; }
+    }
+}

@@ -1,0 +1,11 @@
+namespace FenviTra.Shared.Models
+{
+    public enum ProductType
+    {
+        Points,
+        Product,
+        Edition,
+        Subscription,
+        Slc
+    }
+}
