@@ -27,4 +27,7 @@ namespace Java.IO
     }
 }
 
-namespace Java.Interop { }
+namespace Java.Interop
+{
+    internal static class Namespace { }
+}

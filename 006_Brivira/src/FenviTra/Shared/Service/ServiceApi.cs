@@ -19,9 +19,7 @@ using FenviTra.Poco.Models;
 using Melvalio.Poco.Models.RewardPoints;
 using Melvalio.Poco.Models.InAppPurchases;
 using Melvalio.Poco.Models.Authentication;
-using FenviTra.Shared.Enums;
 using Polly;
-using FenviTra.Shared.Extensions;
 using Notifications.SDK.Service;
 using Notifications.SDK.Models;
 
@@ -35,7 +33,7 @@ namespace FenviTra.Shared.Service
         /// </summary>
         public static EventHandler<bool> NotificationsUpdated;
 
-        public ServiceApi(bool isDelayed = false) : base(isDelayed)
+        public ServiceApi(bool isDelayed = false, bool isTest = false, bool useNotifications = false) : base(isDelayed)
         {
             //This method can stay empty
         }
@@ -200,7 +198,7 @@ namespace FenviTra.Shared.Service
         /// Login.
         /// </summary>
         public async Task<AccessTokenResponse> Register(string username, string firstName, string lastName, string password,
-            string confirmPassword, bool receiveUpdates, string melvalioUserId, bool isAnonymousApple = false)
+            string confirmPassword, bool receiveUpdates, string melvalioUserId = null, bool isAnonymousApple = false)
         {
             HttpClient httpClient = new HttpClient
             {

@@ -1,0 +1,8 @@
+namespace Melvalio.Poco.Enums
+{
+    public enum EditionStatus
+    {
+        Active,
+        Retired
+    }
+}

@@ -1,0 +1,7 @@
+namespace Melvalio.Poco.Models.Catalog
+{
+    public class CodeRedemptionViewModel
+    {
+        public string Code { get; set; }
+    }
+}

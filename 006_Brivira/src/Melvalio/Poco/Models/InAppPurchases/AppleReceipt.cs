@@ -1,0 +1,10 @@
+namespace Melvalio.Poco.Models.InAppPurchases
+{
+    public class AppleReceipt
+    {
+    }
+
+    public class AppleVerifiedReceiptViewModel
+    {
+    }
+}

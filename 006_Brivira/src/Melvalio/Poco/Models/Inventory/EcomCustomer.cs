@@ -1,0 +1,7 @@
+namespace Melvalio.Poco.Models.Inventory
+{
+    public class EcomCustomer
+    {
+        public int Id { get; set; }
+    }
+}

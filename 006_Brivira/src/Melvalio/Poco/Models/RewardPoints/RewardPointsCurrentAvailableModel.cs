@@ -1,0 +1,7 @@
+namespace Melvalio.Poco.Models.RewardPoints
+{
+    public class RewardPointsCurrentAvailableModel
+    {
+        public int Points { get; set; }
+    }
+}
