@@ -1,6 +1,7 @@
 using System;
 using Android.App;
 using Android.OS;
+using Mobile.Extensions.Android.Extensions;
 using Mobile.Extensions.Android.Interfaces;
 
 namespace Mobile.Extensions.Android.Activities
@@ -28,6 +29,11 @@ namespace Mobile.Extensions.Android.Activities
                 pd.Show();
             }
             catch { }
+        }
+
+        public void PopulateViewProperties()
+        {
+            ActivityExtensions.PopulateViewProperties(this);
         }
 
         public void HideProgressDialog()

@@ -40,7 +40,7 @@ namespace Mobile.Extensions.Android.Extensions
             }
         }
 
-        public static void SetViewFont(ViewGroup viewGroup)
+        public static void SetViewFont(this ViewGroup viewGroup)
         {
             for (int i = 0; i < viewGroup.ChildCount; i++)
             {
@@ -57,8 +57,9 @@ namespace Mobile.Extensions.Android.Extensions
             }
         }
 
-        static void SetViewFont(View view)
+        public static void SetViewFont(this View view)
         {
+            if (view is ViewGroup) { SetViewFont(view as ViewGroup); return; }
             // CustomTypeface takes priority; the cached field is read directly, so the getter is
             // never triggered here.
             var font = CustomTypeface ?? avenirBook;

@@ -21,5 +21,10 @@ namespace Mobile.Extensions.Android.Extensions
             // ChildCount.
             ActivityExtensions.SetViewFont(view as ViewGroup);
         }
+
+        public static void PopulateViewProperties(this View view, global::Android.App.Fragment fragment)
+        {
+            fragment.PopulateViewProperties(view);
+        }
     }
 }

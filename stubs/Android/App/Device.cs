@@ -120,6 +120,7 @@ namespace Android.App
                 AppAssembly = null;
                 PackageName = null;
                 CrossCurrentActivity.Current.Activity = null;
+                Plugin.PushNotifications.CrossPushNotifications.Current.Shown.Clear();
             });
         }
 

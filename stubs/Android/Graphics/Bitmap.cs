@@ -11,7 +11,6 @@ namespace Android.Graphics
 
 		public int Width { get; }
 		public int Height { get; }
-		public bool IsRecycled { get; private set; }
 
 		public static Bitmap CreateBitmap(Bitmap source, int x, int y, int width, int height) =>
 			x == 0 && y == 0 && width == source.Width && height == source.Height ? source : new Bitmap(width, height, source._config);
@@ -20,21 +19,19 @@ namespace Android.Graphics
 
 		public Config GetConfig() => _config;
 
-		public void Recycle() { IsRecycled = true; }
+		public void Recycle() { }
 	}
 
 	public class Canvas
 	{
-		public Canvas(Bitmap bitmap) { Bitmap = bitmap; }
-		public Bitmap Bitmap { get; }
+		public Canvas(Bitmap bitmap) { }
 		public void DrawCircle(float cx, float cy, float radius, Paint paint) { }
 	}
 
 	public class Paint
 	{
-		public Shader Shader { get; private set; }
 		public bool AntiAlias { get; set; }
-		public Shader SetShader(Shader shader) { Shader = shader; return shader; }
+		public Shader SetShader(Shader shader) => shader;
 	}
 
 	public class Shader
@@ -44,7 +41,6 @@ namespace Android.Graphics
 
 	public class BitmapShader : Shader
 	{
-		public BitmapShader(Bitmap bitmap, TileMode tileX, TileMode tileY) { Bitmap = bitmap; }
-		public Bitmap Bitmap { get; }
+		public BitmapShader(Bitmap bitmap, TileMode tileX, TileMode tileY) { }
 	}
 }

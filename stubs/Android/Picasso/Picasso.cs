@@ -25,16 +25,9 @@ namespace Square.Picasso
 
 	public class DownloaderResponse : Java.Lang.Object
 	{
-		public DownloaderResponse(Stream stream, bool loadedFromCache, long contentLength)
-		{
-			InputStream = stream;
-			Cached = loadedFromCache;
-			ContentLength = contentLength;
-		}
+		public DownloaderResponse(Stream stream, bool loadedFromCache, long contentLength) { InputStream = stream; }
 
 		public Stream InputStream { get; }
-		public bool Cached { get; }
-		public long ContentLength { get; }
 	}
 
 	public class Picasso : Java.Lang.Object

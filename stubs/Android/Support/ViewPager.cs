@@ -20,7 +20,7 @@ namespace Android.Support.V4.View
 	[Register("android/support/v4/view/ViewPager")]
 	public class ViewPager : ViewGroup
 	{
-		PagerAdapter _adapter;
+		PagerAdapter _adapter, _shown;
 		readonly List<Java.Lang.Object> _pages = new List<Java.Lang.Object>();
 
 		public ViewPager(Context context) : base(context) { }
@@ -33,18 +33,18 @@ namespace Android.Support.V4.View
 			get => _adapter;
 			set
 			{
-				var old = _adapter;
 				_adapter = value;
 				CurrentItem = 0;
-				Device.Post(() => ShowPages(old));
+				Device.Post(ShowPages);
 			}
 		}
 
-		void ShowPages(PagerAdapter old)
+		void ShowPages()
 		{
-			for (int i = 0; i < _pages.Count; i++) old?.DestroyItem(this, i, _pages[i]);
+			for (int i = 0; i < _pages.Count; i++) _shown.DestroyItem(this, i, _pages[i]);
 			_pages.Clear();
-			for (int i = 0; i < (_adapter?.Count ?? 0); i++) _pages.Add(_adapter.InstantiateItem(this, i));
+			_shown = _adapter;
+			for (int i = 0; i < (_shown?.Count ?? 0); i++) _pages.Add(_shown.InstantiateItem(this, i));
 		}
 	}
 }

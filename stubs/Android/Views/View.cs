@@ -39,7 +39,7 @@ namespace Android.Views
 		public View(Context context, IAttributeSet attrs) : this(context) { }
 		public View(Context context, IAttributeSet attrs, int defStyleAttr) : this(context) { }
 		public View(Context context, IAttributeSet attrs, int defStyleAttr, int defStyleRes) : this(context) { }
-		protected View(IntPtr javaReference, JniHandleOwnership transfer) { }
+		protected View(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
 
 		public Context Context { get; }
 		public int Id { get; set; } = NoId;

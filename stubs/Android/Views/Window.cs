@@ -36,9 +36,10 @@ namespace Android.Views
 		public Window(Context context)
 		{
 			Context = context;
-			DecorView = new FrameLayout(context);
+			var decor = new FrameLayout(context);
 			_content = new FrameLayout(context) { Id = Resource.Id.Content };
-			DecorView.AddView(_content);
+			decor.AddView(_content);
+			DecorView = decor;
 		}
 
 		public Context Context { get; }

@@ -82,7 +82,8 @@ namespace Android.Widget
 			RemoveAllViews();
 			var adapter = _adapter;
 			if (adapter == null) return;
-			for (int position = 0; position < adapter.Count; position++)
+			var count = adapter.Count;
+			for (int position = 0; position < count; position++)
 				AddView(adapter.GetView(position, null, this));
 		}
 

@@ -14,7 +14,16 @@ namespace Android.Content.Res
 
         public Android.Util.DisplayMetrics DisplayMetrics { get; } = new Android.Util.DisplayMetrics();
 
-        static Type ResourceClass() => Device.AppAssembly?.GetTypes().FirstOrDefault(t => t.Name == "Resource" && !t.IsNested);
+        static (Assembly Assembly, Type Type) cache;
+
+        static Type ResourceClass()
+        {
+            var assembly = Device.AppAssembly;
+            var known = cache;
+            if (known.Assembly != assembly)
+                cache = known = (assembly, assembly?.GetTypes().FirstOrDefault(t => t.Name == "Resource" && !t.IsNested));
+            return known.Type;
+        }
 
         static Type Kind(string defType)
         {

@@ -23,7 +23,7 @@ namespace FenviTra.Shared.Service
         private static readonly HttpClient Client = new HttpClient();
 
         /// <summary>Pause before each call of a delayed instance (a modal that shows its spinner first).</summary>
-        public const int DelayMilliseconds = 500;
+        private const int DelayMilliseconds = 500;
 
         private readonly bool _isDelayed;
 
@@ -112,7 +112,7 @@ namespace FenviTra.Shared.Service
         }
 
         /// <summary>The "Message" of a JSON error body, else the body itself (null when blank).</summary>
-        public static string ServerMessage(string body)
+        internal static string ServerMessage(string body)
         {
             try
             {
