@@ -79,8 +79,8 @@ namespace Android.App
             return result;
         }
 
-        /// <summary>Waits until the UI queue is empty, no async void method on it and no HTTP request is pending, and that
-        /// has held for a short settle time. False on timeout.</summary>
+        /// <summary>Waits until the UI queue is empty, no async void method on it, no HTTP request and no queued thread-pool
+        /// work is pending, and that has held for a short settle time. False on timeout.</summary>
         public static bool WaitForIdle(TimeSpan timeout)
         {
             if (IsUiThread) throw new InvalidOperationException("WaitForIdle on the UI thread");
@@ -93,7 +93,7 @@ namespace Android.App
                 long now;
                 lock (gate)
                 {
-                    idle = queue.Count == 0 && !running && operations == 0 && Volatile.Read(ref requests) == 0;
+                    idle = queue.Count == 0 && !running && operations == 0 && requests == 0 && ThreadPool.PendingWorkItemCount == 0;
                     now = activity;
                 }
                 if (!idle || now != seen) { since = idle ? DateTime.UtcNow : (DateTime?)null; seen = now; }
