@@ -479,8 +479,8 @@ namespace FenviTra.Android
 
                     var task = new ServiceApi(useNotifications: false).GetNotifications();
 
-                    task.HandleError(activityIndicator: this, showAlert: true);
-                    task.OnSucess(activityIndicator: this, onSuccess: (response) =>
+                    task.HandleError(this, showError: true);
+                    task.OnSucess(this, (response) =>
                     {
                         _notificationCount = response.Result.Count(i => !i.IsRead);
                         rlNotificationLight.Visibility = (_notificationCount > 0) ? ViewStates.Visible : ViewStates.Invisible;

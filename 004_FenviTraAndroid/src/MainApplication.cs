@@ -159,6 +159,8 @@ namespace FenviTra.Android
 
         public void ConfigureServiceApi()
         {
+            new Notifications.SDK.Configuration.NotificationsConfiguration(ServiceApiBase.PortalURL);
+
             // Any unauthorised response wipes all settings and push registration, then starts
             // login as a new task, which clears the back stack.
             ServiceApiBase.Unauthorized += (sender, e) =>

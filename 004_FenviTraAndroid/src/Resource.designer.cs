@@ -194,13 +194,9 @@ namespace FenviTra.Android
 			
 			public const int flContainer = 2131034161;
 			
-			public const int flFragmentContainer = 2131034162;
-			
 			public const int flMenu = 2131034163;
 			
 			public const int flMenuContainer = 2131034164;
-			
-			public const int frMainContainer = 2131034165;
 			
 			public const int gvGrainBullets = 2131034166;
 			

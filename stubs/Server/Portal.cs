@@ -1,13 +1,11 @@
 // Stand-in for the FenviTra portal API: the routes of ServiceApi / ServiceApiBase, the register form,
 // the token-refresh report, and the store checkout page (billing: not rebuilt, only described).
 using System;
-using System.Collections.Generic;
 using System.Linq;
 using System.Net;
 using System.Threading.Tasks;
 using FenviTra.Poco.Enums;
 using FenviTra.Poco.Models;
-using FenviTra.Shared.Models;
 using Melvalio.Poco.Models.Authentication;
 using Melvalio.Poco.Models.Catalog;
 using Melvalio.Poco.Models.Users;

@@ -2,9 +2,9 @@
 // (/melvalio/api/...) and the notifications API (/api/Notifications...), plus the store checkout page,
 // which is billing and not rebuilt. One process on the URL of FENVITRA_SERVER_URL.
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Net;
 using System.Text;
 using System.Threading.Tasks;
 using Microsoft.AspNetCore.Builder;
@@ -101,8 +101,8 @@ namespace Server
                 };
             }
             // Own (userId) or system (no userId) notifications the user has not dismissed.
-            IQueryable<Notifications.SDK.Models.UserNotification> Of(UserRow u, bool system) =>
-                store.Notifications.Where(n => system ? n.UserId == null : n.UserId == u.Id).Select(n => View(u, n)).Where(n => n.DateDismissedUtc == null).AsQueryable();
+            IEnumerable<Notifications.SDK.Models.UserNotification> Of(UserRow u, bool system) =>
+                store.Notifications.Where(n => system ? n.UserId == null : n.UserId == u.Id).Select(n => View(u, n)).Where(n => n.DateDismissedUtc == null);
             NotificationRow Find(UserRow u, string id) =>
                 store.Notifications.FirstOrDefault(n => n.Id == id && (n.UserId == null || n.UserId == u.Id)) ?? throw new Refusal(404, "Notification not found.");
             void Set(UserRow u, NotificationRow n, bool dismiss)
@@ -113,7 +113,7 @@ namespace Server
             }
 
             api.MapGet("", (HttpContext c) => Json(Of(U(c), false).OrderByDescending(n => n.DateCreatedUtc)));
-            api.MapGet("/System", (HttpContext c) => Json(Of(U(c), true).Select(n => (Notifications.SDK.Models.Notification)n).OrderByDescending(n => n.DateCreatedUtc)));
+            api.MapGet("/System", (HttpContext c) => Json(Of(U(c), true).OrderByDescending(n => n.DateCreatedUtc)));
             api.MapGet("/System/{id}", (HttpContext c, string id) => Json(Of(U(c), true).FirstOrDefault(n => n.Id == id) ?? throw new Refusal(404, "Notification not found.")));
             api.MapGet("/UnreadCount", (HttpContext c) => Json(new Notifications.SDK.Models.Unread { UnreadCount = Of(U(c), false).Count(n => n.DateReadUtc == null) }));
             api.MapGet("/MarkAllAsRead", (HttpContext c) => { foreach (var n in store.Notifications.Where(n => n.UserId == U(c).Id)) Set(U(c), n, false); return Results.Ok(); });

@@ -13,7 +13,8 @@ namespace Tests.Android
     {
         static readonly TimeSpan Timeout = TimeSpan.FromSeconds(10);
 
-        // A fresh device with one live activity showing its progress dialog.
+        // A fresh device with one live activity showing its progress dialog. The calls under test are made on the UI
+        // thread, as app code makes them.
         static ExtensionsBaseActivity Start()
         {
             Device.Reset();
@@ -40,7 +41,7 @@ namespace Tests.Android
             TaskExtensions.GetErrorText = t => "text: " + t.Exception.InnerException.Message;
             try
             {
-                Task.FromException<int>(new InvalidOperationException("boom")).HandleError(activity);
+                Device.Invoke(() => Task.FromException<int>(new InvalidOperationException("boom")).HandleError(activity));
                 Device.WaitForIdle(Timeout);
                 var dialog = Assert.IsType<AlertDialog>(Assert.Single(Device.Dialogs));
                 Assert.Equal(("Error", "text: boom"), (dialog.Title, dialog.Message));
@@ -57,7 +58,7 @@ namespace Tests.Android
             var activity = Start();
             var error = new InvalidOperationException("quiet");
             error.Data["HideError"] = true;
-            Task.FromException(error).HandleError(activity);
+            Device.Invoke(() => Task.FromException(error).HandleError(activity));
             Device.WaitForIdle(Timeout);
             Assert.Empty(Device.Dialogs);
         }
@@ -67,7 +68,7 @@ namespace Tests.Android
         {
             var activity = StartFinished();
             var faulted = false;
-            Task.FromException(new InvalidOperationException("late")).HandleError(activity, onFaulted: t => faulted = true);
+            Device.Invoke(() => Task.FromException(new InvalidOperationException("late")).HandleError(activity, onFaulted: t => faulted = true));
             Device.WaitForIdle(Timeout);
             Assert.False(faulted);
             Assert.Empty(Device.Dialogs);
@@ -78,7 +79,7 @@ namespace Tests.Android
         {
             var activity = Start();
             bool? onUiThread = null;
-            Task.FromResult(1).OnSucess(activity, t => onUiThread = Device.IsUiThread);
+            Device.Invoke(() => Task.FromResult(1).OnSucess(activity, t => onUiThread = Device.IsUiThread));
             Device.WaitForIdle(Timeout);
             Assert.True(onUiThread);
         }
@@ -88,7 +89,7 @@ namespace Tests.Android
         {
             var activity = StartFinished();
             var ran = false;
-            Task.FromResult(1).OnSucess(activity, t => ran = true);
+            Device.Invoke(() => Task.FromResult(1).OnSucess(activity, t => ran = true));
             Device.WaitForIdle(Timeout);
             Assert.False(ran);
         }

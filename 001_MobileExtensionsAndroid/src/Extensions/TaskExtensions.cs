@@ -13,7 +13,7 @@ namespace Mobile.Extensions.Android.Extensions
         /// </summary>
         public static Func<Task, string> GetErrorText { get; set; }
 
-        public static Task<T> HandleError<T>(this Task<T> t, IActivityProgresDialog activity, bool showError = true, Action<Task<T>> onFaulted = null)
+        public static Task<T> HandleError<T>(this Task<T> t, IActivityProgresDialog activity, bool showError = true, Action<Task<T>> onFaulted = null, bool closeOnError = false)
         {
             // Runs on faulted or cancelled tasks; the callbacks are skipped once the activity is
             // finishing or destroyed.
@@ -24,6 +24,8 @@ namespace Mobile.Extensions.Android.Extensions
                 // onFaulted runs on the continuation thread and not the UI thread, unlike the
                 // progress hide.
                 if (onFaulted != null && activity != null && !activity.IsFinishing && !activity.IsDestroyed) onFaulted(t);
+                // closeOnError closes the screen (the activity) once the error is handled.
+                if (closeOnError && activity is Activity screen && !screen.IsFinishing && !screen.IsDestroyed) activity.RunOnUiThread(screen.Finish);
             }, TaskContinuationOptions.NotOnRanToCompletion);
             // The original task is returned so OnSucess can chain onto the same task.
             return t;

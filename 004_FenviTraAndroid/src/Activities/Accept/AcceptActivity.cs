@@ -4,13 +4,11 @@ using Android.OS;
 using Android.Runtime;
 using Android.Views;
 using Android.Widget;
-using FenviTra.Android.Activities.Home;
 using Mobile.Extensions.Android;
 using Mobile.Extensions.Android.Extensions;
 
 using Plugin.CurrentActivity;
 using FenviTra.Shared;
-using Obnolia.Extensions.Android.Converters;
 using FenviTra.Shared.Service;
 using Plugin.Settings;
 

@@ -6,7 +6,6 @@ using Android.OS;
 using Android.Runtime;
 using Android.Widget;
 using Android.Content.PM;
-using Agilx.Extensions;
 using Android.Graphics;
 using Mobile.Extensions.Android.Extensions;
 using FenviTra.Poco.Models;

@@ -63,7 +63,7 @@ namespace FenviTra.Android.Activities.Login
                 var emailResponse = new AuthenticationService()
                     .CheckForAccountAsync(txtEmail.Text);
 
-                emailResponse.HandleError(this, cancelable: true);
+                emailResponse.HandleError(this);
                 // The callback reads txtEmail.Text again rather than the value that was checked,
                 // so an edit made during the request is what gets forwarded.
                 emailResponse.OnSucess(this, response =>
@@ -104,7 +104,7 @@ namespace FenviTra.Android.Activities.Login
                 // opens. Errors are left to HandleError.
                 var continueTask = new ServiceApi(isTest: false).ContinueWithoutLogin();
 
-                continueTask.HandleError(this, cancelable: true);
+                continueTask.HandleError(this);
                 continueTask.OnSucess(this, response =>
                 {
                     HideProgressDialog();

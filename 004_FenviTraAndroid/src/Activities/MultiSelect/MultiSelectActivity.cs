@@ -11,13 +11,11 @@ using FenviTra.Poco.Models;
 using Android.Widget;
 using Android.Content;
 using Java.Interop;
-using Mobile.Extensions.Android.Exceptions;
 using FenviTra.Shared.Service;
 using Android.Graphics;
 using Android.Views;
 using FenviTra.Android.CustomViews;
 using Plugin.Settings;
-using FenviTra.Shared.Interfaces;
 using Android.Text;
 using Android.Views.InputMethods;
 

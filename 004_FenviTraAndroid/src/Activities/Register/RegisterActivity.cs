@@ -107,7 +107,7 @@ namespace FenviTra.Android.Activities.Register
                       var registerTask = new ServiceApi(isTest: false).Register(_userEmail, txtFirstName.Text, txtLastName.Text,
                           txtPassword.Text, txtPassword.Text, swReceiveUpdates.Checked);
 
-                      registerTask.HandleError(this, cancelable: true);
+                      registerTask.HandleError(this);
                       registerTask.OnSucess(this, response =>
                               {
                                   HideProgressDialog();

@@ -16,8 +16,6 @@ using FenviTra.Shared.Service;
 using Mobile.Extensions.Android.Adapters;
 using Mobile.Extensions.Android.Extensions;
 using Mobile.Extensions.Android.Interfaces;
-using Mobile.Extensions.Android.Services;
-using Mobile.Extensions.Android.Util;
 using Plugin.Settings;
 
 namespace FenviTra.Android.Activities.SelectCaliber

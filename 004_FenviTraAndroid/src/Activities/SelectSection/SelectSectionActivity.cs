@@ -17,8 +17,6 @@ using FenviTra.Shared.Service;
 using Mobile.Extensions.Android.Adapters;
 using Mobile.Extensions.Android.Extensions;
 using Mobile.Extensions.Android.Interfaces;
-using Mobile.Extensions.Android.Services;
-using Mobile.Extensions.Android.Util;
 using Newtonsoft.Json;
 using Plugin.Settings;
 

@@ -5,7 +5,6 @@ using Android.Views;
 using Android.Widget;
 using Melvalio.Poco.Models.Users;
 using Melvalio.SDK.Services;
-using FenviTra.Android.Extensions;
 using FenviTra.Shared.Service;
 using Mobile.Extensions.Android;
 using Mobile.Extensions.Android.Extensions;

@@ -8,7 +8,6 @@ using Android.Widget;
 using Melvalio.Poco.Models.Authentication;
 using Melvalio.Poco.Models.Inventory;
 using Melvalio.Poco.Models.Users;
-using FenviTra.Android.Extensions;
 using FenviTra.Shared.Service;
 using Mobile.Extensions.Android.Models;
 using Mobile.Extensions.Android.Extensions;

@@ -39,7 +39,7 @@ namespace FenviTra.Android.Fragments.Errata
         {
             var v = inflater.Inflate(Resource.Layout.Errata, null);
 
-            PopulateViewProperties(v);
+            this.PopulateViewProperties(v);
 
             return v;
         }
@@ -147,7 +147,7 @@ namespace FenviTra.Android.Fragments.Errata
                 CrossSettings.Current.AddOrUpdateValue("CaliberId", _adapter.Items[e.Position].CaliberId);
 
                 var rowdatafrag = new ReloadingOverviewFragment();
-                FragmentManager.BeginTransaction().AddToBackStack("ReloadingData").Replace(Resource.Id.flFragmentContainer, rowdatafrag).Commit();
+                FragmentManager.BeginTransaction().AddToBackStack("ReloadingData").Replace(Resource.Id.flContainer, rowdatafrag).Commit();
             };
         }
 
@@ -160,7 +160,7 @@ namespace FenviTra.Android.Fragments.Errata
                 CrossSettings.Current.AddOrUpdateValue("CaliberId", _caliberFilter.Id);
 
                 var rowdatafrag = new ReloadingOverviewFragment();
-                FragmentManager.BeginTransaction().AddToBackStack("ReloadingData").Replace(Resource.Id.flFragmentContainer, rowdatafrag).Commit();
+                FragmentManager.BeginTransaction().AddToBackStack("ReloadingData").Replace(Resource.Id.flContainer, rowdatafrag).Commit();
             };
         }
 

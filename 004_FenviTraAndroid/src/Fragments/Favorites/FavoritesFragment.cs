@@ -111,7 +111,7 @@ namespace FenviTra.Android.Fragments.Favorites
                 var fragment = new ReloadingOverviewFragment();
                 FragmentManager.BeginTransaction()
                  .AddToBackStack("ReloadingData")
-                 .Replace(Resource.Id.frMainContainer, fragment)
+                 .Replace(Resource.Id.flContainer, fragment)
                  .Commit();
             };
         }

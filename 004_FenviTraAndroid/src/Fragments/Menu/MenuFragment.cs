@@ -8,7 +8,6 @@ using System;
 using System.Linq;
 using Mobile.Extensions.Android.Extensions;
 using FenviTra.Shared.Service;
-using FenviTra.Android.Activities.Home;
 using System.Collections.Generic;
 using FenviTra.Android.Fragments.Base;
 using Mobile.Extensions.Android.Adapters;
@@ -18,7 +17,6 @@ using System.Threading.Tasks;
 using System.Net.Http;
 using System.IO;
 using Android.OS.Strictmode;
-using Melvalio.Poco.Enums.Catalog;
 using Melvalio.Poco.Models.Catalog;
 using Plugin.Settings;
 using Newtonsoft.Json;
@@ -118,7 +116,7 @@ namespace FenviTra.Android.Fragments.Menu
         {
             string editionId = CrossSettings.Current.GetValueOrDefault("EditionId", "");
             var request = new ServiceApi(false).GetEdition(editionId);
-            request.HandleError(ProgressDialogActivity, showAlert: true);
+            request.HandleError(ProgressDialogActivity, showError: true);
             request.OnSucess(ProgressDialogActivity, delegate (Task<Melvalio.Poco.Models.Catalog.EditionViewModel> response)
             {
                 var menuGroup = response.Result;
@@ -143,7 +141,7 @@ namespace FenviTra.Android.Fragments.Menu
             if (_mainMenuList == null)
             {
                 var request = new ServiceApi(false).GetSections(editionId, false);
-                request.HandleError(ProgressDialogActivity, showAlert: true);
+                request.HandleError(ProgressDialogActivity, showError: true);
                 request.OnSucess(ProgressDialogActivity, delegate (Task<List<SectionMobileViewModel>> response)
                 {
                     pbSpinner.Visibility = ViewStates.Invisible;
@@ -338,7 +336,7 @@ namespace FenviTra.Android.Fragments.Menu
             lvMenu.Adapter = null;
 
             var request = new ServiceApi(false).GetBulletGuideSections(sectionId);
-            request.HandleError(ProgressDialogActivity, showAlert: true);
+            request.HandleError(ProgressDialogActivity, showError: true);
             request.OnSucess(ProgressDialogActivity, delegate (Task<List<BulletGuideCaliberRecord>> response)
             {
                 pbSpinner.Visibility = ViewStates.Invisible;
@@ -386,7 +384,7 @@ namespace FenviTra.Android.Fragments.Menu
             lvMenu.Adapter = null;
 
             var request = new ServiceApi(false).GetCaliberRecords(sectionId);
-            request.HandleError(ProgressDialogActivity, showAlert: true);
+            request.HandleError(ProgressDialogActivity, showError: true);
             request.OnSucess(ProgressDialogActivity, delegate (Task<List<CaliberMobileViewModel>> response)
             {
                 pbSpinner.Visibility = ViewStates.Invisible;
@@ -432,7 +430,7 @@ namespace FenviTra.Android.Fragments.Menu
             lvMenu.Adapter = null;
 
             var request = new ServiceApi(false).GetFreeSections(sectionId);
-            request.HandleError(ProgressDialogActivity, showAlert: true);
+            request.HandleError(ProgressDialogActivity, showError: true);
             request.OnSucess(ProgressDialogActivity, delegate (Task<List<FileUploadViewModel>> response)
             {
                 pbSpinner.Visibility = ViewStates.Invisible;

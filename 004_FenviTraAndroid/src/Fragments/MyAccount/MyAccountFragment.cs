@@ -162,7 +162,7 @@ namespace FenviTra.Android.Fragments.MyAccount
                 // Added to the back stack so back returns to the account menu.
                 FragmentManager.BeginTransaction()
                  .AddToBackStack("ReloadingData")
-                 .Replace(Resource.Id.frMainContainer, fragment)
+                 .Replace(Resource.Id.flContainer, fragment)
                  .Commit();
             }
         }

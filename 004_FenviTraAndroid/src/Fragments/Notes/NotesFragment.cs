@@ -183,7 +183,7 @@ namespace FenviTra.Android.Fragments.Notes
         {
             if (_adapter == null)
             {
-                _adapter = new CustomListAdapter<UserNoteViewModel>(notes,getView: GetView);
+                _adapter = new CustomListAdapter<UserNoteViewModel>(notes,getViewCallback: GetView);
                 _adapter.NoContentText = "No Notes yet.";
                 _adapter.Items = notes;
                 lvNotes.Adapter = _adapter;
@@ -285,7 +285,7 @@ namespace FenviTra.Android.Fragments.Notes
                 var fragment = new ReloadingOverviewFragment();
 
                 FragmentManager.BeginTransaction()
-                                        .Replace(Resource.Id.flFragmentContainer, fragment)
+                                        .Replace(Resource.Id.flContainer, fragment)
                                         .Commit();
             };
         }

@@ -183,7 +183,7 @@ namespace FenviTra.Android.Fragments.RangeLog
         {
             if (_adapter == null)
             {
-                _adapter = new CustomListAdapter<RangeLogViewModel>(logs, getView: GetView);
+                _adapter = new CustomListAdapter<RangeLogViewModel>(logs, getViewCallback: GetView);
                 _adapter.NoContentText = "No Range Logs yet.";
                 _adapter.Items = logs;
                 lvLogs.Adapter = _adapter;
@@ -283,7 +283,7 @@ namespace FenviTra.Android.Fragments.RangeLog
                 var fragment = new ReloadingOverviewFragment();
 
                 FragmentManager.BeginTransaction()
-                                        .Replace(Resource.Id.flFragmentContainer, fragment)
+                                        .Replace(Resource.Id.flContainer, fragment)
                                         .Commit();
             };
         }
