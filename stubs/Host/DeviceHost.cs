@@ -32,6 +32,8 @@ namespace Host
         {
             Device.Reset();
             ClearPushHandlers();
+            // The app's files folder (Personal/MyDocuments) exists on a device; here it is ~/Documents.
+            Directory.CreateDirectory(Environment.GetFolderPath(Environment.SpecialFolder.Personal, Environment.SpecialFolderOption.DoNotVerify));
             toastMark = urlMark = errorMark = 0;
             var applicationType = FindApplication();
             var assembly = applicationType.Assembly;
@@ -292,7 +294,7 @@ namespace Host
             foreach (var assembly in candidates.Distinct())
             {
                 Type[] types;
-                try { types = assembly.GetTypes(); } catch (ReflectionTypeLoadException) { continue; }
+                try { types = assembly.GetTypes(); } catch (Exception) { continue; }
                 var found = types.FirstOrDefault(t => typeof(Application).IsAssignableFrom(t) && t.GetCustomAttribute<ApplicationAttribute>(false) != null);
                 if (found != null) return found;
             }

@@ -22,7 +22,13 @@ namespace Android.App
         static int operations, requests;
         static long activity;
 
-        static Device() => DiagnosticListener.AllListeners.Subscribe(new HttpWatch());
+        static Device()
+        {
+            DiagnosticListener.AllListeners.Subscribe(new HttpWatch());
+            // Waiting callers (host, tests, blocking app code) must not starve the pool that runs the app's continuations.
+            ThreadPool.GetMinThreads(out var workers, out var ports);
+            ThreadPool.SetMinThreads(Math.Max(workers, 16), ports);
+        }
 
         public static Application Application { get; set; }
         /// <summary>The app's assembly: its Resource class gives ids and layout names, its activities are started by intents.</summary>
@@ -79,8 +85,8 @@ namespace Android.App
             return result;
         }
 
-        /// <summary>Waits until the UI queue is empty, no async void method on it, no HTTP request and no queued thread-pool
-        /// work is pending, and that has held for a short settle time. False on timeout.</summary>
+        /// <summary>Waits until the UI queue is empty, no async void method on it and no HTTP request is pending, and that
+        /// has held for a short settle time with no thread-pool work queued at its end. False on timeout.</summary>
         public static bool WaitForIdle(TimeSpan timeout)
         {
             if (IsUiThread) throw new InvalidOperationException("WaitForIdle on the UI thread");
@@ -93,11 +99,11 @@ namespace Android.App
                 long now;
                 lock (gate)
                 {
-                    idle = queue.Count == 0 && !running && operations == 0 && requests == 0 && ThreadPool.PendingWorkItemCount == 0;
+                    idle = queue.Count == 0 && !running && operations == 0 && requests == 0;
                     now = activity;
                 }
                 if (!idle || now != seen) { since = idle ? DateTime.UtcNow : (DateTime?)null; seen = now; }
-                else if (DateTime.UtcNow - since >= settle) return true;
+                else if (DateTime.UtcNow - since >= settle && ThreadPool.PendingWorkItemCount == 0) return true;
                 Thread.Sleep(10);
             }
             return false;

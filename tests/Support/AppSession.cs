@@ -1,0 +1,45 @@
+using System;
+using System.Linq;
+using Host;
+using Plugin.Settings;
+
+namespace Tests.Support
+{
+    /// <summary>
+    /// The app on the host stand-in against an in-process server (ServerFixture): a fresh settings file, then commands
+    /// as a user types them. Each Run returns the screen the host prints.
+    /// </summary>
+    public sealed class AppSession : IDisposable
+    {
+        public ServerFixture Server { get; }
+        public DeviceHost Host { get; } = new DeviceHost(typeof(FenviTra.Android.MainApplication).Assembly);
+
+        public AppSession(ServerFixture server)
+        {
+            Server = server;
+            server.Point();
+            CrossSettings.Current.Clear();
+        }
+
+        public string Start() => Host.Start();
+
+        /// <summary>Runs each command in turn and returns the last screen.</summary>
+        public string Run(params string[] commands) => commands.Aggregate("", (_, command) => Host.Run(command));
+
+        /// <summary>From a fresh launch through Login and Password; returns the Editions screen.</summary>
+        public string SignIn(string email = ServerFixture.UserEmail, string password = ServerFixture.UserPassword)
+        {
+            Start();
+            return Run("type txtEmail " + email, "click btnLogin", "type txtPassword " + password, "click btnLogin");
+        }
+
+        /// <summary>Signs in and picks the first edition; returns the Main screen.</summary>
+        public string OpenMain(string email = ServerFixture.UserEmail)
+        {
+            SignIn(email);
+            return Run("row lvEditions 0");
+        }
+
+        public void Dispose() => Host.Stop();
+    }
+}
