@@ -161,6 +161,7 @@ namespace FenviTra.Android
 
             switch (type)
             {
+                case "Pdf":
                 case "EmbeddedPdf":
                     fragment = new PdfViewerFragment();
                     break;

@@ -133,19 +133,16 @@ namespace FenviTra.Android
             {
                 var activity = CrossCurrentActivity.Current.Activity;
                 // With no live activity, the main screen is rebuilt through a task stack.
-                // Otherwise it is relaunched with the GoToNotifications extra, which MenuItemClick
-                // reads.
+                // Otherwise it is relaunched. Both carry the GoToNotifications extra, which
+                // MenuItemClick reads.
                 if (activity == null || activity.IsDestroyed)
                 {
                     var resultIntent = TaskStackBuilder.Create(Application.Context);
                     resultIntent.AddParentStack(Java.Lang.Class.FromType(typeof(MainActivity)));
 
                     var fragmentIntent = new Intent(Application.Context, typeof(MainActivity));
+                    fragmentIntent.PutExtra("GoToNotifications", true);
                     resultIntent.AddNextIntent(fragmentIntent);
-
-                    // Instance may be a destroyed activity at this point, so this navigation can
-                    // act on a stale screen.
-                    MainActivity.Instance?.GoToNotifications();
 
                     resultIntent.StartActivities();
                     return;

@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Runtime.CompilerServices;
 using System.Text;
 using System.Xml.Linq;
 using Android.App;
@@ -37,6 +38,7 @@ namespace Host
             toastMark = urlMark = errorMark = 0;
             var applicationType = FindApplication();
             var assembly = applicationType.Assembly;
+            ClearStaticHandlers(assembly);
             var launcher = assembly.GetTypes().First(t => t.GetCustomAttribute<ActivityAttribute>(false)?.MainLauncher == true);
             Device.Invoke(() =>
             {
@@ -94,6 +96,9 @@ namespace Host
                     return;
                 case "switch":
                     Device.Invoke(() => Usable<CompoundButton>(args[0]).Checked = args[1] == "on");
+                    return;
+                case "pull":
+                    Device.Invoke(() => Usable<Android.Support.V4.Widget.SwipeRefreshLayout>(args[0]).PerformRefresh());
                     return;
                 case "row":
                     Device.Invoke(() =>
@@ -317,6 +322,18 @@ namespace Host
         {
             foreach (var field in typeof(PushNotificationService).GetFields(BindingFlags.Instance | BindingFlags.NonPublic).Where(f => typeof(Delegate).IsAssignableFrom(f.FieldType)))
                 field.SetValue(CrossPushNotifications.Current, null);
+        }
+
+        /// <summary>Nor with the static event handlers of the app and its libraries (the stand-ins' state is Device's).</summary>
+        static void ClearStaticHandlers(Assembly app)
+        {
+            var standIns = new[] { typeof(Device).Assembly, typeof(PushNotificationService).Assembly };
+            var assemblies = app.GetReferencedAssemblies().Select(name => { try { return Assembly.Load(name); } catch { return null; } })
+                .Where(a => a != null && !standIns.Contains(a) && a.Location.StartsWith(AppContext.BaseDirectory)).Append(app);
+            foreach (var type in assemblies.SelectMany(a => a.GetTypes()).Where(t => !t.ContainsGenericParameters && !t.IsDefined(typeof(CompilerGeneratedAttribute))))
+                foreach (var field in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic)
+                    .Where(f => !f.IsLiteral && !f.IsInitOnly && (f.FieldType == typeof(EventHandler) || f.FieldType.IsGenericType && f.FieldType.GetGenericTypeDefinition() == typeof(EventHandler<>))))
+                    field.SetValue(null, null);
         }
     }
 }

@@ -421,7 +421,7 @@ namespace Server
                 Country = Countries.FirstOrDefault(c => c.Id == a.CountryId)?.Name ?? a.CountryName
             };
             var f = result.FixedAddress;
-            result.AddressWasFixed = f.Address1 != a.Address1 || f.Address2 != (a.Address2 ?? "") || f.City != a.City || f.State != a.StateProvinceName || f.ZipCode != a.Zip;
+            result.AddressWasFixed = f.Address1 != a.Address1 || f.Address2 != (a.Address2 ?? "") || f.City != a.City || f.State != (a.StateProvinceName ?? f.State) || f.ZipCode != a.Zip;
             return result;
         }
         #endregion

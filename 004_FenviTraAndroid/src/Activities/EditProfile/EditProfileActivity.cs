@@ -57,7 +57,7 @@ namespace FenviTra.Android.Activities.EditProfile {
 					};
 					// An account check only runs when the email differs from the loaded one; an
 					// unchanged email skips it, since it already belongs to this user.
-					if (_user.Email != txtEmailAddress.Text) {
+					if (_user.Email != txtEmailAddress.Text && !string.IsNullOrEmpty(txtEmailAddress.Text)) {
 						new AuthenticationService().CheckForAccountAsync(txtEmailAddress.Text, false).HandleError(this).OnSucess(this, (response) => {
 							var response2 = response.Result;
 							// The progress dialog is hidden on this path only; UpdateAndClose
@@ -72,14 +72,11 @@ namespace FenviTra.Android.Activities.EditProfile {
 						});
 					}
 					else {
-						// An empty email can only reach this branch when the loaded email is also
-						// empty; a changed empty email goes to the account check instead.
 						if (!string.IsNullOrEmpty(txtEmailAddress.Text)) {
 							UpdateAndClose(model);
 						}
 						else {
-							// The dialog opened at the start of saving is not hidden before this
-							// error or the name error below.
+							this.HideProgressDialog();
 							new AlertDialog.Builder(this).SetTitle("Error").SetMessage("An email address is required.").SetPositiveButton("OK", (s2, e2) => { }).Show();
 						}
 					}

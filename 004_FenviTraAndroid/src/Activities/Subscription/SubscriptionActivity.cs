@@ -27,10 +27,9 @@ namespace FenviTra.Android.Activities.Subscription {
 			this.ShowProgressDialog();
 			new ServiceApi(false).GetCurrentUserInfoAsync().HandleError(this).OnSucess(this, response => {
 				_user = response.Result;
-				// Value is read without a null check, so a user with no end date on record cannot
-				// get past this line. The UTC time is shown in the device's local time zone, e.g.
-				// "March 05, 2025".
-				lblSubscriptionEndDate.Text = _user.CatalogSubscriptionEndDateUtc.Value.ToLocalTime().ToString("MMMM dd, yyyy");
+				// No end date on record shows none. The UTC time is shown in the device's local time
+				// zone, e.g. "March 05, 2025".
+				lblSubscriptionEndDate.Text = _user.CatalogSubscriptionEndDateUtc?.ToLocalTime().ToString("MMMM dd, yyyy");
 				// The cancel button is only hidden for an inactive subscription; the end date is
 				// shown either way.
 				if (!_user.ActiveSubscriptionForCatalog) {

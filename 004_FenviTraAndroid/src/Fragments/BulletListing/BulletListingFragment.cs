@@ -95,7 +95,7 @@ namespace FenviTra.Android.Fragments.BulletListing
 				lvBullets.Adapter = _adapter;
 
 				// Load Data
-				_adapter.AllItems = records;
+				_adapter.Items = _adapter.AllItems = records;
 
 				// Dismiss
 				ProgressDialogActivity?.HideProgressDialog();

@@ -363,9 +363,9 @@ namespace FenviTra.Android.Fragments.Home
 
 			i.PutExtra("ShowNew", showNew);
 
-			// The request code records the section type: 0 for gun guide, 1 for everything else.
+			// The request code records the section type: 0 for cartridge guide, 1 for everything else.
 			// OnActivityResult uses it to decide which host action to raise.
-			if (selection.Type == SectionType.GunGuide)
+			if (selection.Type == SectionType.CartridgeGuide)
 				StartActivityForResult(i, 0);
 			else
 				StartActivityForResult(i, 1);

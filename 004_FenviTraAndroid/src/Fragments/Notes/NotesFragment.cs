@@ -190,7 +190,7 @@ namespace FenviTra.Android.Fragments.Notes
             }
             else
             {
-                _adapter.Items = notes;
+                _adapter.Items = _adapter.AllItems = notes;
 
                 _adapter.NotifyDataSetChanged();
 

@@ -49,7 +49,7 @@ namespace FenviTra.Android.Fragments.Notifications
 		public override void OnViewCreated(View view, Bundle savedInstanceState)
 		{
 			AddMenuClickEvent();
-			// Pull-to-refresh is not wired here, because SwipeRefresh is never called.
+			SwipeRefresh();
 			GetData();
 			AddListClickEvent();
 		}
@@ -67,7 +67,7 @@ namespace FenviTra.Android.Fragments.Notifications
 					var result = response.Result;
 
 					// On the first load the adapter is created and attached. Later loads replace
-					// AllItems on the same adapter.
+					// the items on the same adapter.
 					if (_adapter == null)
 					{
 						_adapter = new CustomListAdapter<PushNotification>(result, GetView);
@@ -77,7 +77,7 @@ namespace FenviTra.Android.Fragments.Notifications
 					}
 					else
 					{
-						_adapter.AllItems = result;
+						_adapter.Items = _adapter.AllItems = result;
 
 						_adapter.NotifyDataSetChanged();
 

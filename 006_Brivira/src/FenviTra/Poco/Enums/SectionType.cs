@@ -7,7 +7,6 @@ namespace FenviTra.Poco.Enums
         ReloadingData,
         BulletGuide,
         CartridgeGuide,
-        EmbeddedPdf,
-        GunGuide
+        EmbeddedPdf
     }
 }
