@@ -19,7 +19,7 @@ namespace Tests.App
         public JournalTests(ServerFixture server) => this.server = server;
 
         /// <summary>A fresh account signed in on the Main screen.</summary>
-        Server.UserRow NewUser(AppSession app)
+        global::Server.UserRow NewUser(AppSession app)
         {
             var email = server.SignInNewUser().GetAwaiter().GetResult();
             app.OpenMain(email);

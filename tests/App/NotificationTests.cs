@@ -71,7 +71,8 @@ namespace Tests.App
         {
             server.Store.NotificationStates["u-new|n-3"] = (DateTime.UtcNow, null);
             using var app = new AppSession(server);
-            Assert.Contains(LightOff, app.OpenMain("new@example.com"));
+            app.OpenMain("new@example.com");
+            Assert.Contains(LightOff, app.Run("dialog No"));
             AddNotification("u-new", "Offer");
             var pushed = app.Run("push Offer|Ten percent off.");
             Assert.Contains(LightOn, pushed);

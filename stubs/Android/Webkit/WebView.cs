@@ -21,6 +21,8 @@ namespace Android.Webkit
 
 		public void LoadUrl(string url)
 		{
+			// A javascript: url runs a script in the page shown: no navigation, no page-finished call.
+			if (url.StartsWith("javascript:")) return;
 			Url = url;
 			var client = _client;
 			if (client != null) Device.Post(() => client.OnPageFinished(this, url));

@@ -56,7 +56,7 @@ namespace FenviTra.Android.Activities.EditProfile {
 						Update4Dof = true
 					};
 					// An account check only runs when the email differs from the loaded one; an
-					// unchanged email skips it, since it already belongs to this user.
+					// unchanged email (already this user's) or an empty one skips it.
 					if (_user.Email != txtEmailAddress.Text && !string.IsNullOrEmpty(txtEmailAddress.Text)) {
 						new AuthenticationService().CheckForAccountAsync(txtEmailAddress.Text, false).HandleError(this).OnSucess(this, (response) => {
 							var response2 = response.Result;

@@ -282,7 +282,7 @@ namespace FenviTra.Android.Fragments.Home
 
 				// The grid must be marked expanded after the data is set so it measures all rows
 				// while inside a scrolling parent.
-				_adapter.AllItems = result;
+				_adapter.Items = _adapter.AllItems = result;
 
 				_adapter.NotifyDataSetChanged();
 
