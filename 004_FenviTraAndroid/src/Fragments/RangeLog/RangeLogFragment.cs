@@ -190,7 +190,7 @@ namespace FenviTra.Android.Fragments.RangeLog
             }
             else
             {
-                _adapter.Items = logs;
+                _adapter.Items = _adapter.AllItems = logs;
 
                 _adapter.NotifyDataSetChanged();
 
