@@ -18,13 +18,13 @@ namespace Tests.App
 
         static string Dialog(string title, string message) => "title=\"" + title + "\" message=\"" + message + "\"";
 
-        string AtPassword(AppSession app)
+        static string AtPassword(AppSession app)
         {
             app.Start();
             return app.Run("type txtEmail " + ServerFixture.UserEmail, "click btnLogin");
         }
 
-        string AtRegister(AppSession app, string email)
+        static string AtRegister(AppSession app, string email)
         {
             app.Start();
             return app.Run("type txtEmail " + email, "click btnLogin");
@@ -146,7 +146,7 @@ namespace Tests.App
             Assert.StartsWith("activity: MainActivity", app.Start());
         }
 
-        void AssertSignedOut(AppSession app, string screen)
+        static void AssertSignedOut(AppSession app, string screen)
         {
             Assert.StartsWith("activity: LoginActivity", screen);
             Assert.Null(CrossPushNotifications.Current.RegisteredTags);
