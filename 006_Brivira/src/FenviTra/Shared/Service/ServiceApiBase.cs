@@ -23,7 +23,7 @@ namespace FenviTra.Shared.Service
         private static readonly HttpClient Client = new HttpClient();
 
         /// <summary>Pause before each call of a delayed instance (a modal that shows its spinner first).</summary>
-        private const int DelayMilliseconds = 500;
+        private const int DelayMilliseconds = 100;
 
         private readonly bool _isDelayed;
 
