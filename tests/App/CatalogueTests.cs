@@ -93,6 +93,7 @@ namespace Tests.App
             var overview = app.Run("row lvSections 0");
             Assert.Contains("fragments: MenuFragment ReloadingOverviewFragment", overview);
             Assert.Contains("lblCaliberName TextView \"44 Magnum\"", overview);
+            Assert.Contains("lblSection TextView \"Handgun Cartridges\"", overview);
         }
 
         [Fact]

@@ -21,10 +21,13 @@ namespace Tests.Support
             CrossSettings.Current.Clear();
         }
 
-        public string Start() => Host.Start();
+        public string Start() => Checked(Host.Start());
 
-        /// <summary>Runs each command in turn and returns the last screen.</summary>
-        public string Run(params string[] commands) => commands.Aggregate("", (_, command) => Host.Run(command));
+        /// <summary>Runs each command in turn and returns the last screen; fails the test on an `error:` line.</summary>
+        public string Run(params string[] commands) => commands.Aggregate("", (_, command) => Checked(Host.Run(command)));
+
+        static string Checked(string screen) => screen.Split('\n').Any(line => line.StartsWith("error: "))
+            ? throw new Xunit.Sdk.XunitException("An exception escaped on the UI thread:\n" + screen) : screen;
 
         /// <summary>From a fresh launch through Login and Password; returns the Editions screen.</summary>
         public string SignIn(string email = ServerFixture.UserEmail, string password = ServerFixture.UserPassword)
