@@ -208,10 +208,10 @@ namespace FenviTra.Android
 
             dlDrawer?.CloseDrawer(flMenuContainer);
 
-            // Checked on every routing call, so while the launching intent still carries the
-            // extra, each menu choice also pushes Notifications on top.
+            // The launching intent's extra is used once, by the first routing call.
             if (Intent.GetBooleanExtra("GoToNotifications", false))
             {
+                Intent.RemoveExtra("GoToNotifications");
                 GoToNotifications();
             }
         }

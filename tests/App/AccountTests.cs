@@ -118,7 +118,10 @@ namespace Tests.App
             using var app = new AppSession(server);
             app.OpenMain();
             app.Run("click btnMore", "click llMyAccount", "click rlMyAddresses");
-            Assert.Contains("txtZip EditText \"68801\"", app.Run("row lvMyAddresses 0"));
+            // Loading the entry is not a change; a state pick is.
+            Assert.StartsWith("activity: MyAddressesActivity", app.Run("row lvMyAddresses 0", "click btnBack"));
+            Assert.Contains("title=\"Unsaved Changes\"", app.Run("row lvMyAddresses 0", "click llSelectState", "row lvSelectList 2", "click btnBack"));
+            Assert.Contains("txtZip EditText \"68801\"", app.Run("dialog Discard", "row lvMyAddresses 0"));
             Assert.Contains("Grand Island, NE 68801-2345", app.Run("type txtZip 68801 2345", "click btnSave"));
             var list = app.Run("dialog No and Save");
             Assert.Contains("[0] name=\"Pat Shooter\" | address1=\"100 Range Rd\" | citystatezip=\"Grand Island, NE 68801 2345\"", list);

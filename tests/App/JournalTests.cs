@@ -46,6 +46,7 @@ namespace Tests.App
             Assert.Contains("[0] \"No Range Logs yet.\"", app.Run("type txtSearch 223"));
             Assert.Contains("lblTitle=\"Zero at 100\" |", app.Run("type txtSearch"));
 
+            Assert.StartsWith("activity: MainActivity", app.Run("row lvLogs 0", "click btnBack"));
             Assert.Contains(Discard, app.Run("row lvLogs 0", "type txtTitle Moved", "click btnBack"));
             Assert.Contains("lblTitle=\"Zero at 100\" |", app.Run("dialog Discard"));
             app.Run("row lvLogs 0", "type txtTitle Zero at 200", "click btnSave");
@@ -107,10 +108,11 @@ namespace Tests.App
             Assert.Contains("[0] \"No Notes yet.\"", app.Run("type txtSearch federal"));
             Assert.Contains("lblNote=\"Use CCI primers\"", app.Run("type txtSearch cci"));
 
-            app.Run("row lvNotes 0", "type txtNoteEntry Use Federal primers", "click btnSave");
+            // The reloaded list keeps matching the search text.
+            Assert.Contains("[0] \"No Notes yet.\"", app.Run("row lvNotes 0", "type txtNoteEntry Use Federal primers", "click btnSave"));
             Assert.Equal("Use Federal primers", server.Store.Notes.Single(n => n.UserId == user.Id).TextEntry);
 
-            var ask = app.Run("row lvNotes 0", "click btnDelete");
+            var ask = app.Run("type txtSearch", "row lvNotes 0", "click btnDelete");
             Assert.Contains("message=\"Are you sure you want to permanently delete this note?\"", ask);
             Assert.Contains("[0] \"No Notes yet.\"", app.Run("dialog Confirm"));
             Assert.DoesNotContain(server.Store.Notes, n => n.UserId == user.Id);
@@ -181,6 +183,7 @@ namespace Tests.App
             Assert.Contains("[1] tvErrataItemDate=", mine);
             Assert.DoesNotContain("9mm Luger", mine);
             Assert.Contains("fragments: MenuFragment ReloadingOverviewFragment", app.Run("click btnBack"));
+            Assert.Contains("tvErrataItemReason=\"COL corrected", app.Run("back", "type txtSearch COL"));
         }
 
         static Color CounterColor() => Device.Invoke(() => Device.CurrentActivity.FindViewById<TextView>(R.Id.lblCharacterCount).TextColor);

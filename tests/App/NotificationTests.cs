@@ -80,6 +80,7 @@ namespace Tests.App
             Assert.StartsWith("activity: MainActivity\nfragments: MenuFragment NotificationsFragment", app.Run("pushclick"));
             Assert.StartsWith("activity: (none)", app.Run("back", "back", "back"));
             Assert.StartsWith("activity: MainActivity\nfragments: MenuFragment NotificationsFragment", app.Run("pushclick"));
+            Assert.Contains("fragments: MenuFragment ReloadingOverviewFragment", app.Run("click btnMenu", "row lvMenu 1", "row lvMenu 0"));
         }
 
         [Fact]

@@ -179,7 +179,9 @@ namespace Tests.App
             using var app = new AppSession(server);
             app.OpenMain();
             Assert.Contains(Dialog("Logout", "Are You Sure?"), app.Run("click btnMore", "click llMyAccount", "click rlMyProfile", "click llLogout"));
-            AssertSignedOut(app, app.Run("dialog Logout"));
+            var signedOut = app.Run("dialog Logout");
+            Assert.StartsWith("activity: (none)", app.Run("back"));
+            AssertSignedOut(app, signedOut);
         }
 
         [Fact]
@@ -193,6 +195,18 @@ namespace Tests.App
             Assert.StartsWith("activity: LoginActivity", app.Start());
             Assert.Equal(1, Device.Invoke(() => Device.Activities.Count));
             Assert.Equal("", CrossSettings.Current.GetValueOrDefault("EditionId", ""));
+            Assert.False(FenviTra.Shared.Service.ServiceApiBase.IsLoggedIn());
+        }
+
+        [Fact]
+        public void UnauthorizedMelvalioAnswerAlsoStartsLogin()
+        {
+            using var app = new AppSession(server);
+            app.OpenMain();
+            app.Run("click btnMore", "click llMyAccount");
+            AppSettings.AccessToken = "expired-token";
+
+            Assert.StartsWith("activity: LoginActivity", app.Run("click rlMyProfile"));
             Assert.False(FenviTra.Shared.Service.ServiceApiBase.IsLoggedIn());
         }
     }

@@ -1,5 +1,6 @@
 using System.Globalization;
 using Android.App;
+using Android.Content;
 using Android.Graphics;
 using Android.OS;
 using FenviTra.Android.Activities.Login;
@@ -40,10 +41,10 @@ namespace FenviTra.Android.Activities
             // Clear User Session
             CrossSettings.Current.Clear();
 
-            // Go back to Login Activity
-            StartActivity(typeof(LoginActivity));
-            // Finishing removes this activity so Back does not return to the signed-out screen;
-            // unregistering push comes before clearing settings.
+            // Go back to Login Activity, as a new task that clears the signed-out screens
+            var intent = new Intent(this, typeof(LoginActivity));
+            intent.SetFlags(ActivityFlags.ClearTask | ActivityFlags.NewTask);
+            StartActivity(intent);
             Finish();
         }
 

@@ -89,8 +89,7 @@ namespace FenviTra.Android.Activities.AddNote
         }
 
         /// <summary>
-        /// Replaces _note with the server copy. Setting txtNoteEntry fires TextChanged, so a loaded
-        /// note counts as changed before any edit.
+        /// Replaces _note with the server copy. Loading the text is not a change.
         /// </summary>
         private void GetData()
         {
@@ -108,6 +107,7 @@ namespace FenviTra.Android.Activities.AddNote
                        lblCaliberName.Text = _note.CaliberName;
                        lblCaliberName.SetTextColor(Color.Black);
                        txtNoteEntry.Text = _note.TextEntry;
+                       _unsavedChanges = false;
                        lblCreatedDate.Text = _note.DateCreatedUtc.ToLocalTime().ToString("MM/dd/yyyy h:mm tt");
                        UpdateCharacterCount();
 

@@ -94,9 +94,8 @@ namespace FenviTra.Android.Activities.AddRangeLog
         }
 
         /// <summary>
-        /// Replaces _log with the server copy, so fields set on the old object are lost. Setting
-        /// the text boxes fires TextChanged, which marks the screen as changed even though nothing
-        /// was edited.
+        /// Replaces _log with the server copy, so fields set on the old object are lost. Loading the
+        /// text is not a change.
         /// </summary>
         private void GetData()
         {
@@ -115,6 +114,7 @@ namespace FenviTra.Android.Activities.AddRangeLog
                        lblCaliberName.SetTextColor(Color.Black);
                        txtTitle.Text = _log.Title;
                        txtTextEntry.Text = _log.TextEntry;
+                       _unsavedChanges = false;
                        lblCreatedDate.Text = _log.DateCreatedUtc.ToLocalTime().ToString("MM/dd/yyyy h:mm tt");
                        UpdateCharacterCount();
 
@@ -210,7 +210,7 @@ namespace FenviTra.Android.Activities.AddRangeLog
         }
 
         /// <summary>
-        /// Any title or entry change, including one made by code, counts as unsaved.
+        /// Any title or entry change counts as unsaved; GetData clears the flag after loading.
         /// </summary>
         private void AddChangedEvents()
         {

@@ -107,6 +107,7 @@ namespace FenviTra.Android.Activities.EditAddress
                     lblCountry.Text = _address.CountryName;
                     txtZip.Text = _address.Zip;
                     txtPhoneNumber.Text = _address.PhoneNumber;
+                    _unsavedChanges = false;
 
                     _state = new StateProvinceViewModel { Id = _address.StateProvinceId.Value, Name = _address.StateProvinceName };
                     _country = new CountryViewModel { Id = _address.CountryId, Name = _address.CountryName };
@@ -143,8 +144,8 @@ namespace FenviTra.Android.Activities.EditAddress
             txtZip.FocusChange += (sender, e) => { ValidateForm(); };
             txtPhoneNumber.FocusChange += (sender, e) => { ValidateForm(); };
 
-            // Any text change sets the flag, including the fields filled in by SetupView when an
-            // existing address loads. Picking a state or country does not set it.
+            // Any text change sets the flag, but for the fields filled in by SetupView when an
+            // existing address loads. Picking a state or country sets it too.
             txtFirstName.TextChanged += (sender, e) => { _unsavedChanges = true; };
             txtLastName.TextChanged += (sender, e) => { _unsavedChanges = true; };
             txtAddress1.TextChanged += (sender, e) => { _unsavedChanges = true; };
@@ -296,9 +297,11 @@ namespace FenviTra.Android.Activities.EditAddress
             if (requestCode == 0 && resultCode == Result.Ok) {
                 _state = data.GetObject<StateProvinceViewModel>("SelectedState");
                 lblState.Text = _state.Name;
+                _unsavedChanges = true;
             } else if (requestCode == 3 && resultCode == Result.Ok) {
                 _country = data.GetObject<CountryViewModel>("SelectedCountry");
                 lblCountry.Text = _country.Name;
+                _unsavedChanges = true;
             }
         }
     }

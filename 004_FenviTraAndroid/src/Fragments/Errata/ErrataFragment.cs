@@ -114,7 +114,7 @@ namespace FenviTra.Android.Fragments.Errata
             }
             else
             {
-                _adapter.Items = errata;
+                _adapter.Items = _adapter.AllItems = errata;
                 _adapter.NotifyDataSetChanged();
                 lvErrata.Adapter = _adapter;
             }

@@ -192,7 +192,8 @@ namespace FenviTra.Android.Fragments.Notes
             {
                 _adapter.Items = _adapter.AllItems = notes;
 
-                _adapter.NotifyDataSetChanged();
+                // The reloaded list keeps matching the text in the search box.
+                Filter();
 
                 lvNotes.Adapter = _adapter;
             }
@@ -349,8 +350,6 @@ namespace FenviTra.Android.Fragments.Notes
         /// </summary>
         public override void OnActivityResult(int requestCode, Result resultCode, Intent data)
         {
-            // A reload replaces Items with fresh data, so search results shown before the reload
-            // are dropped even though the text is still in the box.
             if (requestCode == 0 && resultCode == Result.Ok)
                 GetData();
         }

@@ -192,7 +192,8 @@ namespace FenviTra.Android.Fragments.RangeLog
             {
                 _adapter.Items = _adapter.AllItems = logs;
 
-                _adapter.NotifyDataSetChanged();
+                // The reloaded list keeps matching the text in the search box.
+                Filter();
 
                 lvLogs.Adapter = _adapter;
             }
@@ -346,8 +347,6 @@ namespace FenviTra.Android.Fragments.RangeLog
         /// </summary>
         public override void OnActivityResult(int requestCode, Result resultCode, Intent data)
         {
-            // A reload replaces Items with fresh data, so search results shown before the reload
-            // are dropped even though the text is still in the box.
             if (requestCode == 0 && resultCode == Result.Ok)
                 GetData();
         }

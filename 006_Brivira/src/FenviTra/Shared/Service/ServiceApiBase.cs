@@ -27,8 +27,10 @@ namespace FenviTra.Shared.Service
 
         private readonly bool _isDelayed;
 
-        /// <summary>Raised when the portal answers 401; the call then throws.</summary>
+        /// <summary>Raised when the portal or the Melvalio API answers 401; the call then throws.</summary>
         public static event EventHandler Unauthorized;
+
+        internal static void RaiseUnauthorized(object sender) => Unauthorized?.Invoke(sender, EventArgs.Empty);
 
         public ServiceApiBase(bool isDelayed)
         {
@@ -101,7 +103,7 @@ namespace FenviTra.Shared.Service
                     var text = await response.Content.ReadAsStringAsync();
                     if (response.StatusCode == HttpStatusCode.Unauthorized)
                     {
-                        Unauthorized?.Invoke(this, EventArgs.Empty);
+                        RaiseUnauthorized(this);
                         throw new Exception("Your session has expired. Please log in again.");
                     }
                     if (!response.IsSuccessStatusCode)

@@ -54,6 +54,8 @@ namespace Melvalio.SDK.Services
                         Trace.WriteLine($"Melvalio {method} {path} -> {(int)response.StatusCode}");
                     if (nullIfNotFound && response.StatusCode == HttpStatusCode.NotFound)
                         return default(T);
+                    if (response.StatusCode == HttpStatusCode.Unauthorized)
+                        ServiceApiBase.RaiseUnauthorized(this);
                     if (!response.IsSuccessStatusCode)
                         throw new MelvalioException(ServiceApiBase.ServerMessage(text) ?? response.ReasonPhrase);
                     return string.IsNullOrWhiteSpace(text) ? default(T) : JsonConvert.DeserializeObject<T>(text);
