@@ -190,12 +190,13 @@ namespace Host
             return id != 0 ? id : throw new ArgumentException("no id " + name);
         }
 
-        /// <summary>The view with that id: in the open dialogs first (top down), then the current activity; a shown one
-        /// before a hidden one. It must be shown and enabled, as a finger needs.</summary>
+        /// <summary>The view with that id: in the open dialogs first (top down), then the current activity's open drawers,
+        /// then the activity; a shown one before a hidden one. It must be shown and enabled, as a finger needs.</summary>
         static T Usable<T>(string name) where T : View
         {
             var id = Id(name);
-            var roots = Enumerable.Reverse(Device.Dialogs).Select(DialogView).Append(Device.CurrentActivity?.Window.DecorView).Where(r => r != null);
+            var decor = Device.CurrentActivity?.Window.DecorView;
+            var roots = Enumerable.Reverse(Device.Dialogs).Select(DialogView).Concat(decor != null ? OpenDrawers(decor) : Enumerable.Empty<View>()).Append(decor).Where(r => r != null);
             var found = roots.SelectMany(r => Walk(r)).Where(v => v.Id == id).ToList();
             var view = found.FirstOrDefault(IsShown) ?? found.FirstOrDefault() ?? throw new ArgumentException("no view " + name + " on screen");
             if (!(view is T)) throw new ArgumentException(name + " is a " + view.GetType().Name + ", not a " + typeof(T).Name);
@@ -217,6 +218,10 @@ namespace Host
                 if (v.Visibility != ViewStates.Visible) return false;
             return true;
         }
+
+        /// <summary>The drawers (children of a DrawerLayout) open under root.</summary>
+        static IEnumerable<View> OpenDrawers(View root) => Walk(root).OfType<Android.Support.V4.Widget.DrawerLayout>()
+            .SelectMany(d => Enumerable.Range(0, d.ChildCount).Select(d.GetChildAt).Where(d.IsDrawerOpen));
 
         static IEnumerable<View> Walk(View view)
         {
@@ -264,6 +269,8 @@ namespace Host
                 s.Append(indent + name + " " + view.GetType().Name);
                 if (view is TextView tv) s.Append(" " + Quote(tv.Text));
                 if (view is CompoundButton cb) s.Append(cb.Checked ? " checked" : " unchecked");
+                if (view is Android.Support.V4.Widget.DrawerLayout) s.Append(OpenDrawers(view).Any() ? " open" : " closed");
+                if (view is Android.Webkit.WebView web && web.Url != null) s.Append(" url=" + Quote(web.Url));
                 if (view.Visibility != ViewStates.Visible) s.Append(" " + view.Visibility.ToString().ToLowerInvariant());
                 else if (!IsShown(view)) s.Append(" hidden");
                 if (!view.Enabled) s.Append(" disabled");

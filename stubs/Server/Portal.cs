@@ -11,7 +11,6 @@ using Melvalio.Poco.Models.Catalog;
 using Melvalio.Poco.Models.Users;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Http;
-using Melvalio.Poco.Models.RewardPoints;
 
 namespace Server
 {
@@ -55,7 +54,7 @@ namespace Server
                 store.UpdatePassword(U(c), m.Email, m.OldPassword, m.NewPassword);
                 return Json("Your password has been updated.");
             });
-            api.MapGet("/Users/AddPoint", (HttpContext c) => { store.AddPoints(U(c), 1); return Json(new RewardPointsCurrentAvailableModel { Points = U(c).Points }); });
+            api.MapGet("/Users/AddPoint", () => Json(new { Message = "No verified purchase backs this point." }, 400));
             api.MapPut("/Users/InAppSubscription", () => Json(new { Message = "No verified in-app purchase backs this subscription date." }, 400));
             api.MapPost("/InAppPurchases/VerifyAppleReceipt", () => Json(new { Message = "The receipt could not be verified." }, 400));
             api.MapGet("/Users/CheckSubscription", (HttpContext c) => Json(U(c).Subscribed));

@@ -57,7 +57,7 @@ namespace Tests.App
             Assert.Contains("lblHomeHeader TextView \"2024 Edition\"", home);
             Assert.Contains("gvSections ExpandableHeightGridView rows=4", home);
             Assert.Contains("[3] lblSectionName=\"Rifle Bullet Guide\"", home);
-            Assert.Equal(2, home.Split('\n').Count(l => l.Trim() == "video WebView"));
+            Assert.Equal(2, home.Split('\n').Count(l => l.Trim().StartsWith("video WebView url=")));
             Assert.DoesNotContain("dialog:", home);
         }
 

@@ -230,8 +230,8 @@ namespace Tests.Server
         public async Task PointsProfileAndInAppCalls()
         {
             var email = await fx.SignInNewUser();
-            Assert.Equal(1, (await Api.AddPointAsync()).Points);
-            Assert.Equal(1, Assert.Single(await new RewardPointsService().GetHistoryAsync()).Points);
+            Assert.Equal("No verified purchase backs this point.", (await Assert.ThrowsAsync<Exception>(() => Api.AddPointAsync())).Message);
+            Assert.Empty(await new RewardPointsService().GetHistoryAsync());
             var me = await Api.GetCurrentUserInfoAsync();
             await Api.UpdateProfileAsync(new UserViewModel { Id = me.Id, FirstName = "Renamed", LastName = "User", Email = email, IsActive = true, ShouldReceiveMarketingUpdates = true });
             me = await Api.GetCurrentUserInfoAsync();
