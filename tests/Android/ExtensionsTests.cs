@@ -47,6 +47,17 @@ namespace Tests.AndroidExtensions
 
     public class StatesPicker : BaseMultiSelectActivity<DropDownItem> { }
 
+    // A caller as in the README: it hands an Ok result to its worker.
+    public class PickActivity : ExtensionsBaseActivity
+    {
+        public Action<Intent> Picked;
+
+        protected override void OnActivityResult(int requestCode, Result resultCode, Intent data)
+        {
+            if (resultCode == Result.Ok) Picked(data);
+        }
+    }
+
     public class ExtensionsTests : IDisposable
     {
         static readonly TimeSpan Timeout = TimeSpan.FromSeconds(10);
@@ -180,6 +191,58 @@ namespace Tests.AndroidExtensions
 
             var picker = Open<StatesPicker>(area);
             Assert.Equal(new[] { "1", "2" }, JsonConvert.DeserializeObject<List<string>>(picker.Intent.GetStringExtra("InitialSelection")));
+        }
+
+        [Fact]
+        public void StatePickerSearchesAndReturnsTheTappedStateToTheWorker()
+        {
+            var activity = Launch<PickActivity>();
+            DropDownListWorker<StatePicker, DropDownItem> worker = null;
+            var (label, area) = Device.Invoke(() => (new TextView(activity), new LinearLayout(activity)));
+            Device.Invoke(() => worker = new DropDownListWorker<StatePicker, DropDownItem>(activity, label, null,
+                id => worker?.Data?.FirstOrDefault(d => d.Id == id)?.DisplayName ?? "Select").SetSelectedValue("1").HasData(Task.FromResult(States)).AddClickableArea(area, true, 7));
+            activity.Picked = data => worker.SetSelectedValue(data.GetStringExtra("SelectedValue"));
+            Device.WaitForIdle(Timeout);
+
+            var screen = (ViewGroup)Open<StatePicker>(area).Window.ContentView;
+            Device.Invoke(() => Child<EditText>(screen).Text = "UT");
+            Tap(Child<ListView>(screen), 0, "Utah", false);
+
+            Assert.IsType<PickActivity>(Device.CurrentActivity);
+            Assert.Equal("Utah", label.Text);
+        }
+
+        [Fact]
+        public void StatesPickerTogglesItemsAndReturnsTheChosenOnesOnDone()
+        {
+            var activity = Launch<PickActivity>();
+            MultiSelectListWorker<StatesPicker, DropDownItem> worker = null;
+            var (label, area) = Device.Invoke(() => (new TextView(activity), new LinearLayout(activity)));
+            Device.Invoke(() => worker = new MultiSelectListWorker<StatesPicker, DropDownItem>(activity, label, null,
+                ids => string.Join(", ", worker.Data.Where(d => ids.Contains(d.Id)).Select(d => d.DisplayName))).SetSelectedValues(new List<string> { "2" }).HasData(Task.FromResult(States)).AddClickableArea(area, false, 8));
+            activity.Picked = data => worker.SetSelectedValues(data.GetObject<List<string>>("SelectedValues"));
+            Device.WaitForIdle(Timeout);
+
+            var screen = (ViewGroup)Open<StatesPicker>(area).Window.ContentView;
+            Tap(Child<ListView>(screen), 1, "Utah", true);
+            Tap(Child<ListView>(screen), 0, "Ohio", false);
+            Assert.Equal("Utah", label.Text);
+            Device.Invoke(() => Child<Button>(screen).PerformClick());
+            Device.WaitForIdle(Timeout);
+
+            Assert.IsType<PickActivity>(Device.CurrentActivity);
+            Assert.Equal("Ohio", label.Text);
+        }
+
+        static T Child<T>(ViewGroup group) => Device.Invoke(() => Enumerable.Range(0, group.ChildCount).Select(group.GetChildAt).OfType<T>().First());
+
+        // Checks the row's name and mark, then taps it.
+        static void Tap(ListView list, int position, string name, bool marked)
+        {
+            var box = Device.Invoke(() => (CheckBox)((ViewGroup)list.GetChildAt(position)).GetChildAt(0));
+            Assert.Equal((name, marked), (box.Text, box.Checked));
+            Device.Invoke(() => list.PerformItemClick(list.GetChildAt(position), position, position));
+            Device.WaitForIdle(Timeout);
         }
 
         // Taps the worker's area and returns the picker it opened, checking that the picker got the data.

@@ -45,6 +45,8 @@ namespace Android.Views
 		public int Id { get; set; } = NoId;
 		public ViewStates Visibility { get; set; }
 		public bool Enabled { get; set; } = true;
+		public bool Clickable { get; set; }
+		public bool Focusable { get; set; }
 		public float Alpha { get; set; } = 1f;
 		public object Tag { get; set; }
 		public ViewGroup Parent { get; internal set; }

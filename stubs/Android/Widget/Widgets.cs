@@ -35,10 +35,18 @@ namespace Android.Widget
 		public bool Indeterminate { get; set; }
 	}
 
+	public enum Orientation
+	{
+		Horizontal = 0,
+		Vertical = 1,
+	}
+
 	public class LinearLayout : ViewGroup
 	{
 		public LinearLayout(Context context) : base(context) { }
 		public LinearLayout(Context context, IAttributeSet attrs) : base(context, attrs) { }
+
+		public Orientation Orientation { get; set; }
 	}
 
 	public class RelativeLayout : ViewGroup
