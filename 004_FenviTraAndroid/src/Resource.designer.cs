@@ -292,6 +292,8 @@ namespace FenviTra.Android
 			
 			public const int lblCharacterCount = 2131034211;
 			
+			public const int lblClose = 2131034430;
+			
 			public const int lblCol1 = 2131034213;
 			
 			public const int lblCol2 = 2131034214;

@@ -101,6 +101,18 @@ namespace Tests.App
         }
 
         [Fact]
+        public void NineteenOwnedPromptsOnOpeningAndATapKeepsTheSearch()
+        {
+            using var app = Main(out _, e => server.Store.GrantPurchase(e, "c-243", "c-270", "c-30-06", "c-300wm", "c-65cm", "c-375hh", "c-22250",
+                "c-257r", "c-7mm08", "c-3030", "c-45-70", "c-9mm", "c-45acp", "c-40sw", "c-357", "c-38spl", "c-44mag", "c-10mm", "c-380"));
+            OpenPurchase(app);
+            Assert.Contains("message=\"You have selected enough to unlock this edition.", app.Run("click llPurchaseCartridge"));
+            var screen = app.Run("dialog Cancel", "type txtSearch 2", "row lvMultiItems 1");
+            Assert.Contains("lblSelectedCount TextView \"2\"", screen);
+            Assert.Contains("lvMultiItems ListView rows=7", screen);
+        }
+
+        [Fact]
         public void EditionAndSubscriptionRowsOpenTheirStoreUrls()
         {
             using var app = Main(out _);

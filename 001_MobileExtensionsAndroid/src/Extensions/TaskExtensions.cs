@@ -20,12 +20,13 @@ namespace Mobile.Extensions.Android.Extensions
             t.ContinueWith(task => {
                 var exception = task.Exception;
                 if (activity != null && !activity.IsFinishing && !activity.IsDestroyed) activity.RunOnUiThread(() => activity.HideProgressDialog());
-                if (showError && activity != null && !activity.IsFinishing && !activity.IsDestroyed) ShowErrorFromTask(activity, task);
+                if (showError && activity != null && !activity.IsFinishing && !activity.IsDestroyed) ShowErrorFromTask(activity, task, closeOnError);
                 // onFaulted runs on the continuation thread and not the UI thread, unlike the
                 // progress hide.
                 if (onFaulted != null && activity != null && !activity.IsFinishing && !activity.IsDestroyed) onFaulted(t);
-                // closeOnError closes the screen (the activity) once the error is handled.
-                if (closeOnError && activity is Activity screen && !screen.IsFinishing && !screen.IsDestroyed) activity.RunOnUiThread(screen.Finish);
+                // closeOnError closes the screen once its error dialog is dismissed, or at once when
+                // no dialog is shown.
+                if (closeOnError && (!showError || ShouldSkipShowingError(task.Exception)) && activity is Activity screen && !screen.IsFinishing && !screen.IsDestroyed) activity.RunOnUiThread(() => Close(screen));
             }, TaskContinuationOptions.NotOnRanToCompletion);
             // The original task is returned so OnSucess can chain onto the same task.
             return t;
@@ -60,7 +61,7 @@ namespace Mobile.Extensions.Android.Extensions
             return t;
         }
 
-        private static void ShowErrorFromTask(IActivityProgresDialog context, Task task)
+        private static void ShowErrorFromTask(IActivityProgresDialog context, Task task, bool closeOnDismiss = false)
         {
             // Cancelled tasks have no exception and so never show a dialog.
             if (ShouldSkipShowingError(task.Exception)) return;
@@ -80,9 +81,20 @@ namespace Mobile.Extensions.Android.Extensions
                     builder.SetTitle("Error");
                     builder.SetMessage(title);
                     builder.SetPositiveButton("Ok", (sender, e) => (sender as AlertDialog)?.Dismiss());
-                    builder.Show();
+                    var dialog = builder.Show();
+                    if (closeOnDismiss) dialog.DismissEvent += (sender, e) => Close(context as Activity);
                 }
             });
+        }
+
+        /// <summary>
+        /// A screen shown as a fragment on the activity's back stack closes by popping that entry;
+        /// any other screen is the activity, which finishes.
+        /// </summary>
+        static void Close(Activity screen)
+        {
+            if (screen.FragmentManager.BackStackEntryCount > 0) screen.FragmentManager.PopBackStack();
+            else screen.Finish();
         }
 
         static bool ShouldSkipShowingError(Exception ex)

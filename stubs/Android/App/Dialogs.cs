@@ -1,5 +1,5 @@
 // Stand-in for Android.App.Dialog, AlertDialog (+Builder) and ProgressDialog: a shown dialog is kept in Device.Dialogs
-// so the host shows it and presses its buttons; a button runs its handler and then dismisses the dialog.
+// so the host shows it and presses its buttons; a button runs its handler and then dismisses the dialog (DismissEvent).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -28,7 +28,12 @@ namespace Android.App
             if (!(Context is Activity a && a.IsDestroyed) && !IsShowing) Device.Dialogs.Add(this);
         });
 
-        public void Dismiss() => OnUiThread(() => Device.Dialogs.Remove(this));
+        public event EventHandler DismissEvent;
+
+        public void Dismiss() => OnUiThread(() =>
+        {
+            if (Device.Dialogs.Remove(this)) DismissEvent?.Invoke(this, EventArgs.Empty);
+        });
 
         static void OnUiThread(Action action)
         {

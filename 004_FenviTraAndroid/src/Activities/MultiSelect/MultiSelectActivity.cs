@@ -103,8 +103,8 @@ namespace FenviTra.Android.Activities.MultiSelect
 
                 getPurchasedCalibers.HandleError(this, true);
 
-                // This callback runs separately from the code below it, so _purchasedCount can
-                // still be 0 when UpdateCount at 119 checks the unlock total.
+                // This callback runs separately from the code below it, so the unlock total is
+                // checked again once the purchased count arrives.
                 getPurchasedCalibers.OnSucess(this, response2 =>
                 {
                     _purchasedCount = response2.Result;
@@ -112,6 +112,7 @@ namespace FenviTra.Android.Activities.MultiSelect
                     // With 13 purchased this reads "7 away"; once the owned count passes 20 the
                     // number goes negative.
                     lblUnlock.Text = $"You are {20 - _purchasedCount} away from unlocking this edition, would you like to include more with your checkout?";
+                    UpdateCount();
 
                     HideProgressDialog();
                 });
@@ -255,9 +256,9 @@ namespace FenviTra.Android.Activities.MultiSelect
         void UpdateListOrder()
         {
             // LINQ OrderByDescending is stable, so selected rows move to the top and keep their
-            // original relative order, with section headers among the unselected rows. It rebuilds
-            // from AllItems, so calling it drops any active search or "show selected" filter.
-            _adapter.Items = _adapter.AllItems
+            // original relative order, with section headers among the unselected rows. It keeps to
+            // the rows shown, so an active search or "show selected" filter stays.
+            _adapter.Items = _adapter.AllItems.Where(_adapter.Items.Contains)
                 .OrderByDescending(i => _selectedCalibers.Contains(i.CaliberMobileViewModel))
                 .ToList();
         }

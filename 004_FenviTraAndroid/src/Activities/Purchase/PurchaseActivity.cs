@@ -282,6 +282,7 @@ namespace FenviTra.Android.Activities.Purchase
                     // After redemption the user goes to subscription checkout; the fourth argument
                     // is true only on this path.
                     browserIntent.SetData(global::Android.Net.Uri.Parse(ServiceApi.GetCheckoutURL(ProductType.Subscription, "", false, true)));
+                    HideProgressDialog();
                     StartActivity(browserIntent);
                 });
             });

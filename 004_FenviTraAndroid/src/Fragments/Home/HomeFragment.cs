@@ -428,6 +428,7 @@ namespace FenviTra.Android.Fragments.Home
                              // The scanned code is not part of the checkout URL.
                              intent.SetData(global::Android.Net.Uri.Parse(ServiceApi.GetCheckoutURL(ProductType.Slc, "", false, true)));
 
+                             HideProgressDialog();
                              StartActivity(intent);
 						 });
 					 }

@@ -578,9 +578,7 @@ namespace FenviTra.Android.Fragments.Menu
                         _adapterGuideSection.Items = _adapterGuideSection.AllItems.Where(m => m.Name.ToLower().Contains(searchText)).ToList();
                         break;
                     case SectionType.PdfCollection:
-                        // Free PDF entries are searched by OriginalName while their rows display
-                        // Name.
-                        _adapterPdfCollectionSection.Items = _adapterPdfCollectionSection.AllItems.Where(m => m.OriginalName.ToLower().Contains(searchText)).ToList();
+                        _adapterPdfCollectionSection.Items = _adapterPdfCollectionSection.AllItems.Where(m => m.Name.ToLower().Contains(searchText)).ToList();
                         break;
                     default:
                         _adapter.Items = _adapter.AllItems.Where(m => m.Name.ToLower().Contains(searchText)).ToList();
