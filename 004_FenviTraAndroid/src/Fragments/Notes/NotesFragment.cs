@@ -190,9 +190,9 @@ namespace FenviTra.Android.Fragments.Notes
             }
             else
             {
-                _adapter.Items = _adapter.AllItems = notes;
+                _adapter.AllItems = notes;
 
-                // The reloaded list keeps matching the text in the search box.
+                // Filter sets Items, so the reloaded list keeps matching the text in the search box.
                 Filter();
 
                 lvNotes.Adapter = _adapter;

@@ -190,9 +190,9 @@ namespace FenviTra.Android.Fragments.RangeLog
             }
             else
             {
-                _adapter.Items = _adapter.AllItems = logs;
+                _adapter.AllItems = logs;
 
-                // The reloaded list keeps matching the text in the search box.
+                // Filter sets Items, so the reloaded list keeps matching the text in the search box.
                 Filter();
 
                 lvLogs.Adapter = _adapter;
