@@ -235,7 +235,7 @@ namespace FenviTra.Android
         // of reaching OpenPdf.
         private async void LoadPdf(SectionViewModel pdf)
         {
-            var client = new HttpClient();
+            using var client = new HttpClient();
             var folder = Environment.GetFolderPath(Environment.SpecialFolder.Personal);
             var fileName = pdf.PdfBlob;
             // The cache key is the blob name alone, so a file with that name already in the
@@ -248,14 +248,15 @@ namespace FenviTra.Android
 
                 try
                 {
-                    // If the download fails, the error is only logged. The viewer intent is still
-                    // sent for a path that may not exist.
+                    // If the download fails, the error is logged and shown, and no viewer is opened.
                     var bytes = await client.GetByteArrayAsync(pdf.PdfUrl);
                     System.IO.File.WriteAllBytes(fullPath, bytes);
                 }
                 catch (Exception ex)
                 {
                     Console.WriteLine(ex);
+                    Toast.MakeText(this, "Unable to download the PDF", ToastLength.Long).Show();
+                    return;
                 }
             }
 

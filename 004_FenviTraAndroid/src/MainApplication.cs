@@ -189,7 +189,9 @@ namespace FenviTra.Android
                     error = task.Status.ToString();
                 else if (task.Exception?.InnerException == null)
                     error = task.Exception.Message;
-                else if (string.IsNullOrEmpty(error))
+
+                // An SDK exception with no readable message falls back to the inner message.
+                if (string.IsNullOrEmpty(error))
                     error = task.Exception.InnerException.Message;
 
                 return error;
@@ -241,9 +243,14 @@ namespace FenviTra.Android
 
         }
 
+        /// <summary>
+        /// One client serves every image load, so its connections are reused.
+        /// </summary>
+        static readonly HttpClient _imageClient = new HttpClient();
+
         public DownloaderResponse Load(global::Android.Net.Uri uri, int p1)
         {
-            var client = new HttpClient();
+            var client = _imageClient;
             // Blocks Picasso's worker thread until the stream opens. The response is flagged as
             // not cached, with length 0 meaning unknown.
             var stream = Obnolia.Extensions.AsyncTask.RunSync(() => client.GetStreamAsync(uri.ToString()));

@@ -389,7 +389,6 @@ namespace Server
             var state = States.FirstOrDefault(s => s.Id == model.StateProvinceId) ?? throw new Refusal(400, "The state is not valid.");
             var country = Countries.FirstOrDefault(c => c.Id == model.CountryId) ?? throw new Refusal(400, "The country is not valid.");
             var saved = JObject.FromObject(model).ToObject<AddressViewModel>();
-            saved.StateProvinceName = state.Abbreviation;
             saved.CountryName = country.Name;
             if (model.Id == 0)
                 saved.Id = Addresses.Select(a => a.Id).DefaultIfEmpty().Max() + 1;

@@ -68,6 +68,12 @@ namespace Mobile.Extensions.Android.Adapters
         public bool SpinnerEnabled;
 
         private Action _loadMore;
+
+        /// <summary>
+        /// The item count at which load-more last fired, so drawing the last row again before new
+        /// items arrive does not ask again.
+        /// </summary>
+        private int _loadMoreCount = -1;
         #endregion
 
         #region Constructor
@@ -220,7 +226,11 @@ namespace Mobile.Extensions.Android.Adapters
             // infinite scroll
             if (InfiniteScroll && position == (Items.Count - 1))
             {
-                _loadMore?.Invoke();
+                if (_loadMoreCount != Items.Count)
+                {
+                    _loadMoreCount = Items.Count;
+                    _loadMore?.Invoke();
+                }
                 if (SpinnerEnabled)
                 {
                     // spinner

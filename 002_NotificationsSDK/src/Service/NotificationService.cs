@@ -121,19 +121,18 @@ namespace Notifications.SDK.Service
             using (var client = await GetBaseClientAsync())
 
             {
-                // The request starts here, outside the policy. The retry lambda awaits this same
-                // task, so each retry sees the same result or exception and does not send a new
-                // request.
-                var httpClientResult = client.GetAsync($"/api/Notifications");
+                // The request is started inside the policy, so each retry sends it again.
+                Func<Task<HttpResponseMessage>> httpClientResult = () => client.GetAsync($"/api/Notifications");
 
-                // Back-off is 2^attempt seconds. Only WebException and IOException are handled,
-                // and any other exception type passes straight through.
+                // Back-off is 2^attempt seconds. Only network failures (WebException, IOException
+                // and HttpRequestException) are handled, and any other exception type passes
+                // straight through.
                 var httpResponse = await Policy
                      .Handle<WebException>()
-                     .Or<IOException>()
+                     .Or<IOException>().Or<HttpRequestException>()
                      .WaitAndRetryAsync(RetryCount, retryAttempt =>
                      TimeSpan.FromSeconds(Math.Pow(2, retryAttempt)))
-                     .ExecuteAsync(async () => await httpClientResult);
+                     .ExecuteAsync(async () => await httpClientResult());
 
                 if (!httpResponse.IsSuccessStatusCode)
                 {
@@ -152,14 +151,14 @@ namespace Notifications.SDK.Service
             using (var client = await GetBaseClientAsync())
 
             {
-                var httpClientResult = client.GetAsync($"/api/Notifications/System");
+                Func<Task<HttpResponseMessage>> httpClientResult = () => client.GetAsync($"/api/Notifications/System");
 
                 var httpResponse = await Policy
                     .Handle<WebException>()
-                    .Or<IOException>()
+                    .Or<IOException>().Or<HttpRequestException>()
                     .WaitAndRetryAsync(RetryCount, retryAttempt =>
                     TimeSpan.FromSeconds(Math.Pow(2, retryAttempt)))
-                    .ExecuteAsync(async () => await httpClientResult);
+                    .ExecuteAsync(async () => await httpClientResult());
 
                 if (!httpResponse.IsSuccessStatusCode)
                 {
@@ -179,14 +178,14 @@ namespace Notifications.SDK.Service
             using (var client = await GetBaseClientAsync())
 
             {
-                var httpClientResult = client.GetAsync($"/api/Notifications/{id}");
+                Func<Task<HttpResponseMessage>> httpClientResult = () => client.GetAsync($"/api/Notifications/{id}");
 
                 var httpResponse = await Policy
                     .Handle<WebException>()
-                    .Or<IOException>()
+                    .Or<IOException>().Or<HttpRequestException>()
                     .WaitAndRetryAsync(RetryCount, retryAttempt =>
                     TimeSpan.FromSeconds(Math.Pow(2, retryAttempt)))
-                    .ExecuteAsync(async () => await httpClientResult);
+                    .ExecuteAsync(async () => await httpClientResult());
 
                 if (!httpResponse.IsSuccessStatusCode)
                 {
@@ -202,14 +201,14 @@ namespace Notifications.SDK.Service
             using (var client = await GetBaseClientAsync())
 
             {
-                var httpClientResult = client.GetAsync($"/api/Notifications/System/{id}");
+                Func<Task<HttpResponseMessage>> httpClientResult = () => client.GetAsync($"/api/Notifications/System/{id}");
 
                 var httpResponse = await Policy
                     .Handle<WebException>()
-                    .Or<IOException>()
+                    .Or<IOException>().Or<HttpRequestException>()
                     .WaitAndRetryAsync(RetryCount, retryAttempt =>
                     TimeSpan.FromSeconds(Math.Pow(2, retryAttempt)))
-                    .ExecuteAsync(async () => await httpClientResult);
+                    .ExecuteAsync(async () => await httpClientResult());
 
                 if (!httpResponse.IsSuccessStatusCode)
                 {
@@ -225,14 +224,14 @@ namespace Notifications.SDK.Service
             using (var client = await GetBaseClientAsync())
 
             {
-                var httpClientResult = client.GetAsync($"/api/Notifications/UnreadCount");
+                Func<Task<HttpResponseMessage>> httpClientResult = () => client.GetAsync($"/api/Notifications/UnreadCount");
 
                 var httpResponse = await Policy
                     .Handle<WebException>()
-                    .Or<IOException>()
+                    .Or<IOException>().Or<HttpRequestException>()
                     .WaitAndRetryAsync(RetryCount, retryAttempt =>
                     TimeSpan.FromSeconds(Math.Pow(2, retryAttempt)))
-                    .ExecuteAsync(async () => await httpClientResult);
+                    .ExecuteAsync(async () => await httpClientResult());
 
                 if (!httpResponse.IsSuccessStatusCode)
                 {
@@ -251,14 +250,14 @@ namespace Notifications.SDK.Service
             using (var client = await GetBaseClientAsync())
 
             {
-                var httpClientResult = client.GetAsync($"/api/Notifications/{id}/MarkAsRead");
+                Func<Task<HttpResponseMessage>> httpClientResult = () => client.GetAsync($"/api/Notifications/{id}/MarkAsRead");
 
                 var httpResponse = await Policy
                     .Handle<WebException>()
-                    .Or<IOException>()
+                    .Or<IOException>().Or<HttpRequestException>()
                     .WaitAndRetryAsync(RetryCount, retryAttempt =>
                     TimeSpan.FromSeconds(Math.Pow(2, retryAttempt)))
-                    .ExecuteAsync(async () => await httpClientResult);
+                    .ExecuteAsync(async () => await httpClientResult());
 
                 if (!httpResponse.IsSuccessStatusCode)
                 {
@@ -273,14 +272,14 @@ namespace Notifications.SDK.Service
             using (var client = await GetBaseClientAsync())
 
             {
-                var httpClientResult = client.GetAsync($"/api/Notifications/MarkAllAsRead");
+                Func<Task<HttpResponseMessage>> httpClientResult = () => client.GetAsync($"/api/Notifications/MarkAllAsRead");
 
                 var httpResponse = await Policy
                     .Handle<WebException>()
-                    .Or<IOException>()
+                    .Or<IOException>().Or<HttpRequestException>()
                     .WaitAndRetryAsync(RetryCount, retryAttempt =>
                     TimeSpan.FromSeconds(Math.Pow(2, retryAttempt)))
-                    .ExecuteAsync(async () => await httpClientResult);
+                    .ExecuteAsync(async () => await httpClientResult());
 
                 if (!httpResponse.IsSuccessStatusCode)
                 {
@@ -295,14 +294,14 @@ namespace Notifications.SDK.Service
             using (var client = await GetBaseClientAsync())
 
             {
-                var httpClientResult = client.GetAsync($"/api/Notifications/{id}/Dismiss");
+                Func<Task<HttpResponseMessage>> httpClientResult = () => client.GetAsync($"/api/Notifications/{id}/Dismiss");
 
                 var httpResponse = await Policy
                     .Handle<WebException>()
-                    .Or<IOException>()
+                    .Or<IOException>().Or<HttpRequestException>()
                     .WaitAndRetryAsync(RetryCount, retryAttempt =>
                     TimeSpan.FromSeconds(Math.Pow(2, retryAttempt)))
-                    .ExecuteAsync(async () => await httpClientResult);
+                    .ExecuteAsync(async () => await httpClientResult());
 
                 if (!httpResponse.IsSuccessStatusCode)
                 {
@@ -320,14 +319,14 @@ namespace Notifications.SDK.Service
             using (var client = await GetBaseClientAsync())
 
             {
-                var httpClientResult = client.GetAsync($"/api/Notifications/DismissAll");
+                Func<Task<HttpResponseMessage>> httpClientResult = () => client.GetAsync($"/api/Notifications/DismissAll");
 
                 var httpResponse = await Policy
                     .Handle<WebException>()
-                    .Or<IOException>()
+                    .Or<IOException>().Or<HttpRequestException>()
                     .WaitAndRetryAsync(RetryCount, retryAttempt =>
                     TimeSpan.FromSeconds(Math.Pow(2, retryAttempt)))
-                    .ExecuteAsync(async () => await httpClientResult);
+                    .ExecuteAsync(async () => await httpClientResult());
 
                 if (!httpResponse.IsSuccessStatusCode)
                 {

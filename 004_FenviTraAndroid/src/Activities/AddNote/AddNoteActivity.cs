@@ -258,6 +258,7 @@ namespace FenviTra.Android.Activities.AddNote
                 _caliber = data.GetObject<CaliberRecord>("PickedCaliber");
                 lblCaliberName.Text = _caliber.Name;
                 lblCaliberName.SetTextColor(Color.Black);
+                _unsavedChanges = true;
             }
         }
     }

@@ -272,6 +272,7 @@ namespace FenviTra.Android.Activities.AddRangeLog
                 _caliber = data.GetObject<CaliberRecord>("PickedCaliber");
                 lblCaliberName.Text = _caliber.Name;
                 lblCaliberName.SetTextColor(Color.Black);
+                _unsavedChanges = true;
             }
         }
     }

@@ -20,7 +20,7 @@ namespace FenviTra.Android.Activities.EditAddress
     [Activity (Label = "EditAddressActivity")]
     public class EditAddressActivity : BaseActivity
     {
-        private AddressViewModel _address;
+        private AddressViewModel _address = new AddressViewModel();
         private StateProvinceViewModel _state;
         private CountryViewModel _country;
         private ImageButton btnBack { get; set; }
@@ -57,8 +57,9 @@ namespace FenviTra.Android.Activities.EditAddress
             this.PopulateViewProperties<EditAddressActivity>();
             this.Window.SetSoftInputMode(SoftInput.StateHidden);
 
-            // SetupView runs only after the state list arrives, so _states is filled before the
-            // form loads and before any corrected address is matched against it.
+            // SetupView runs once the state list request ends, so _states is filled, when it
+            // could be loaded, before the form loads and before any corrected address is matched
+            // against it.
             GetStates();
             AddBackClick();
             AddSaveClick();
@@ -68,12 +69,12 @@ namespace FenviTra.Android.Activities.EditAddress
         }
 
         /// <summary>
-        /// Loads the state list once per screen creation. The form setup depends on it and waits
-        /// for it to finish.
+        /// Loads the state list once per screen creation. The form setup waits for it to finish,
+        /// and runs without it when it fails.
         /// </summary>
         private void GetStates() {
             var request = new AddressService().GetStatesAsync();
-            request.HandleError(this);
+            request.HandleError(this, true, failed => RunOnUiThread(SetupView));
             request.OnSucess(this, response => {
                 _states = response.Result;
                 SetupView();
@@ -109,7 +110,7 @@ namespace FenviTra.Android.Activities.EditAddress
                     txtPhoneNumber.Text = _address.PhoneNumber;
                     _unsavedChanges = false;
 
-                    _state = new StateProvinceViewModel { Id = _address.StateProvinceId.Value, Name = _address.StateProvinceName };
+                    _state = new StateProvinceViewModel { Id = _address.StateProvinceId.Value, Name = _address.StateProvinceName, Abbreviation = _states?.FirstOrDefault(s => s.Id == _address.StateProvinceId)?.Abbreviation ?? _address.StateProvinceName };
                     _country = new CountryViewModel { Id = _address.CountryId, Name = _address.CountryName };
 
                     ValidateForm();
@@ -238,6 +239,7 @@ namespace FenviTra.Android.Activities.EditAddress
                                    var fixedState = _states?.Where(i => i.Abbreviation == result.FixedAddress.State).FirstOrDefault();
                                    if (fixedState != null) {
                                        _address.StateProvinceId = fixedState.Id;
+                                       _address.StateProvinceName = fixedState.Abbreviation;
                                    }
                                    SaveAndDismiss();
                                })

@@ -38,7 +38,7 @@ namespace FenviTra.Android.Activities.Editions
             this.PopulateViewProperties();
 
             // Purchases load before editions so the owned markers can be drawn on the first render
-            // of the list.
+            // of the list; when they fail, the editions still load, without the markers.
             GetPurchases();
             GetCurrentUserInfo();
             AddGridItemClick();
@@ -50,7 +50,7 @@ namespace FenviTra.Android.Activities.Editions
             ShowProgressDialog(true);
 
             var task = new ServiceApi().GetPurchasedCalibers();
-            task.HandleError(this);
+            task.HandleError(this, true, failed => RunOnUiThread(GetData));
             task.OnSucess(this, response =>
             {
                 // GetView reads this list, so an edition drawn while it is still null shows no

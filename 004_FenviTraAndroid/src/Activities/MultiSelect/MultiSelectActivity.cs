@@ -109,18 +109,20 @@ namespace FenviTra.Android.Activities.MultiSelect
                 {
                     _purchasedCount = response2.Result;
                     lblPurchased.Text = $"You have purchased {(_purchasedCount == 0 ? "no cartridges yet" : _purchasedCount == 1 ? $"{_purchasedCount} cartridge" : $"{_purchasedCount} cartridges")}";
-                    // With 13 purchased this reads "7 away"; once the owned count passes 20 the
-                    // number goes negative.
+                    // With 13 purchased this reads "7 away".
                     lblUnlock.Text = $"You are {20 - _purchasedCount} away from unlocking this edition, would you like to include more with your checkout?";
+                    // From 20 owned the edition is unlocked, so the invitation is not shown.
+                    lblUnlock.Visibility = _purchasedCount < 20 ? ViewStates.Visible : ViewStates.Gone;
                     UpdateCount();
 
                     HideProgressDialog();
                 });
 
                 var result = response.Result;
-                // The caliber this screen was opened for starts out selected, and this runs before
-                // the adapter exists, so the first count, cart total and sort already include it.
-                _selectedCalibers.Add(result.Where(i => i.CaliberMobileViewModel?.Id == _currentCaliberId).Select(ii => ii.CaliberMobileViewModel).FirstOrDefault());
+                // The caliber this screen was opened for starts out selected, when the list holds
+                // it, and this runs before the adapter exists, so the first count, cart total and
+                // sort already include it.
+                _selectedCalibers.AddRange(result.Where(i => i.CaliberMobileViewModel?.Id == _currentCaliberId).Select(ii => ii.CaliberMobileViewModel).Where(c => c != null).Take(1));
                 UpdateCount();
                 UpdateTotalCost();
 

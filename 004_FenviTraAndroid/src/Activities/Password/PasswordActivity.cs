@@ -117,8 +117,9 @@ namespace FenviTra.Android.Activities.Password
 
                     var service = new ServiceApi();
                     var task = service.ForgotPassword(view.FindViewById<EditText>(Resource.Id.txtEmail).Text);
-                    // The continuation runs whether the task succeeded or failed, so "Email Sent"
-                    // is shown either way.
+                    task.HandleError(this);
+                    // The continuation runs only when the request succeeded; a failure shows its
+                    // error instead of "Email Sent".
                     task.ContinueWith(task =>
                     {
                         // ContinueWith may run off the UI thread, so dialog work is marshalled
@@ -134,7 +135,7 @@ namespace FenviTra.Android.Activities.Password
                                })
                                .Show();
                         });
-                    });
+                    }, System.Threading.Tasks.TaskContinuationOptions.OnlyOnRanToCompletion);
                 };
 
                 dialog.Show();
@@ -149,14 +150,14 @@ namespace FenviTra.Android.Activities.Password
                 // tap masks it again.
                 if (_show)
                 {
-                    txtPassword.InputType = InputTypes.TextVariationVisiblePassword;
+                    txtPassword.InputType = InputTypes.ClassText | InputTypes.TextVariationVisiblePassword;
                     btnShowHide.SetImageResource(Resource.Drawable.hide);
                     _show = false;
                 }
                 else
                 {
                     // ClassText has to be combined with the password variation, otherwise the
-                    // field does not mask its input.
+                    // field does not mask its input; the visible variation needs it too.
                     txtPassword.InputType = InputTypes.ClassText | InputTypes.TextVariationPassword;
                     btnShowHide.SetImageResource(Resource.Drawable.visible);
                     _show = true;

@@ -66,8 +66,8 @@ namespace FenviTra.Android.Activities.Purchase
         /// </summary>
         private CaliberMobileViewModel _caliber;
         /// <summary>
-        /// Stays null until GetCurrentPoints completes, so tapping the cartridge option before that
-        /// throws on _myPoints.Points.
+        /// Stays null until GetCurrentPoints completes, or when it fails; the cartridge option then
+        /// leads to the multi-select checkout.
         /// </summary>
         private RewardPointsCurrentAvailableModel _myPoints;
 
@@ -137,9 +137,10 @@ namespace FenviTra.Android.Activities.Purchase
             {
                 _myPoints = response.Result;
                 lblMyPoints.Text = _myPoints.Points.ToString();
-                // With any points the button reads "Use Points" and the click spends them
-                // directly; at zero it reads "Buy Now" and leads to the multi-select checkout.
-                lblGetUsePoints.Text = _myPoints.Points > 0 ? "Use Points" : "Buy Now";
+                // With enough points for the caliber the button reads "Use Points" and the click
+                // spends them directly; otherwise it reads "Buy Now" and leads to the multi-select
+                // checkout.
+                lblGetUsePoints.Text = _myPoints.Points > 0 && _myPoints.Points >= _caliber.PointCost ? "Use Points" : "Buy Now";
                 HideProgressDialog();
             });
         }
@@ -161,9 +162,9 @@ namespace FenviTra.Android.Activities.Purchase
         {
             llPurchaseCartridge.Click += (sender, e) =>
             {
-                // The same Points > 0 test that chose the button label decides the path, so label
+                // The same points test that chose the button label decides the path, so label
                 // and behaviour agree.
-                if (_myPoints.Points > 0)
+                if (_myPoints?.Points > 0 && _myPoints.Points >= _caliber.PointCost)
                 {
                     PurchaseCaliber();
                     return;

@@ -73,15 +73,15 @@ namespace FenviTra.Android.Activities.Register
 
                   if (_show == true)
                   {
-                      txtPassword.InputType = global::Android.Text.InputTypes.TextVariationVisiblePassword;
+                      txtPassword.InputType = global::Android.Text.InputTypes.ClassText | global::Android.Text.InputTypes.TextVariationVisiblePassword;
                       btnShowHide.SetImageResource(Resource.Drawable.action_hide_password);
                       // Show Password here
                       _show = false;
                   }
                   else
                   {
-                      // Masking needs the text class combined with the password variation. The
-                      // visible variation on its own is what the other branch sets.
+                      // Masking needs the text class combined with the password variation, as the
+                      // visible variation does in the other branch.
                       txtPassword.InputType = global::Android.Text.InputTypes.ClassText | global::Android.Text.InputTypes.TextVariationPassword;
                       btnShowHide.SetImageResource(Resource.Drawable.action_show_password);
                       // hide password here
@@ -102,10 +102,9 @@ namespace FenviTra.Android.Activities.Register
 
                   if (string.IsNullOrEmpty(validation))
                   {
-                      // The password is passed twice, as password and confirmation.
-                      // txtConfirmPassword is not consulted.
+                      // The server checks that the confirmation matches the password.
                       var registerTask = new ServiceApi(isTest: false).Register(_userEmail, txtFirstName.Text, txtLastName.Text,
-                          txtPassword.Text, txtPassword.Text, swReceiveUpdates.Checked);
+                          txtPassword.Text, txtConfirmPassword.Text, swReceiveUpdates.Checked);
 
                       registerTask.HandleError(this);
                       registerTask.OnSucess(this, response =>

@@ -231,10 +231,15 @@ namespace FenviTra.Android.Activities.ReloadingBullets
                 view.FindViewById<TextView>(Resource.Id.lblNote).Visibility = ViewStates.Gone;
             }
 
-            // The image is requested only when a URL is present, scaled to fit inside 325 by 85.
+            // The image is requested only when a URL is present, scaled to fit inside 325 by 85;
+            // without one, a recycled row's pending load is cancelled and its picture cleared.
             if(!string.IsNullOrEmpty(item.Url))
             {
                 Picasso.With(this).Load(item.Url).Resize(325, 85).CenterInside().Into(view.FindViewById<ImageView>(Resource.Id.BulletImage));
+            }
+            else
+            {
+                Picasso.With(this).Load((string)null).Into(view.FindViewById<ImageView>(Resource.Id.BulletImage));
             }
             view.FindViewById<TextView>(Resource.Id.lblBulletTitle).Text = item.Name;
             view.FindViewById<TextView>(Resource.Id.lblItemNumber).Text = "Item No." + item.Sku;
@@ -452,6 +457,9 @@ namespace FenviTra.Android.Activities.ReloadingBullets
             else
             {
                 view.FindViewById<TextView>(Resource.Id.lblItem).Text = item;
+                // A recycled header row gets the plain cell colours back.
+                view.FindViewById<TextView>(Resource.Id.lblItem).SetTextColor(Color.ParseColor("#636361"));
+                view.FindViewById<LinearLayout>(Resource.Id.llT1Col).SetBackgroundColor(Color.White);
             }
 
 

@@ -57,16 +57,16 @@ namespace FenviTra.Android.Activities.SelectSection
 
 			this.PopulateViewProperties();
 			Window.SetSoftInputMode(SoftInput.StateAlwaysHidden);
-			// A missing "Section" extra deserializes to null, and that null is what selects the
-			// handgun list mode; later code tests _selectedSection for null to tell the modes
-			// apart.
-			_selectedSection = JsonConvert.DeserializeObject<SectionMobileViewModel>(Intent.GetStringExtra("Section"));
+			// A missing "Section" extra reads as an empty string, which deserializes to null, and
+			// that null is what selects the handgun list mode; later code tests _selectedSection
+			// for null to tell the modes apart.
+			_selectedSection = JsonConvert.DeserializeObject<SectionMobileViewModel>(Intent.GetStringExtra("Section") ?? "");
 			_showNew = Intent.GetBooleanExtra("ShowNew", false);
 			if (_selectedSection == null)
 			{
 				// The handgun list is read from settings, not fetched, so it must have been saved
-				// under "HandgunList" before this screen opens.
-				_handgunGuideList = JsonConvert.DeserializeObject<List<SectionMobileViewModel>>(CrossSettings.Current.GetValueOrDefault("HandgunList", ""));
+				// under "HandgunList" before this screen opens; without it the list is empty.
+				_handgunGuideList = JsonConvert.DeserializeObject<List<SectionMobileViewModel>>(CrossSettings.Current.GetValueOrDefault("HandgunList", "")) ?? new List<SectionMobileViewModel>();
 				llFilter.Visibility = ViewStates.Gone;
 				HandgunGuideOptions();
 			}

@@ -44,9 +44,8 @@ namespace FenviTra.Android.Activities.UpdatePassword {
 		private void AddOldShowHideClick() {
 			btnOldShowHide.Click += (sender, e) => {
 				if (_oldShow) {
-					// The visible variation is set without ClassText, while masking sets both
-					// flags; the two branches are not symmetric.
-					txtOldPassword.InputType = InputTypes.TextVariationVisiblePassword;
+					// Both branches keep ClassText with their password variation.
+					txtOldPassword.InputType = InputTypes.ClassText | InputTypes.TextVariationVisiblePassword;
 					btnOldShowHide.SetImageResource(Resource.Drawable.icon_password_hide);
 					_oldShow = false;
 				}
@@ -60,7 +59,7 @@ namespace FenviTra.Android.Activities.UpdatePassword {
 		private void AddNewShowHideClick() {
 			btnNewShowHide.Click += (sender, e) => {
 				if (_newShow) {
-					txtNewPassword.InputType = InputTypes.TextVariationVisiblePassword;
+					txtNewPassword.InputType = InputTypes.ClassText | InputTypes.TextVariationVisiblePassword;
 					btnNewShowHide.SetImageResource(Resource.Drawable.icon_password_hide);
 					_newShow = false;
 				}
@@ -73,12 +72,12 @@ namespace FenviTra.Android.Activities.UpdatePassword {
 		}
 		private void AddUpdatePasswordClick() {
 			btnUpdatePassword.Click += (sender, e) => {
-				// _user is filled by an asynchronous request in GetData, so a tap before that
-				// request finishes has no email to send.
+				// _user is filled by an asynchronous request in GetData; a tap before that request
+				// finishes sends the email stored at sign-in.
 				if (!string.IsNullOrEmpty(txtOldPassword.Text) && !string.IsNullOrEmpty(txtNewPassword.Text)) {
 					ShowProgressDialog();
 					var model = new UpdatePasswordModel() {
-						Email = _user.Email,
+						Email = _user?.Email ?? Plugin.Settings.CrossSettings.Current.GetValueOrDefault("Email", ""),
 						OldPassword = txtOldPassword.Text,
 						NewPassword = txtNewPassword.Text
 					};

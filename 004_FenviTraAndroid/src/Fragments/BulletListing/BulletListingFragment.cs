@@ -234,6 +234,11 @@ namespace FenviTra.Android.Fragments.BulletListing
 			{
 				Picasso.With(Activity).Load(item.Url).Resize(300, 75).CenterInside().Into(view.FindViewById<ImageView>(Resource.Id.ivBullet));
 			}
+			else
+			{
+				// No url: cancels a recycled row's pending load and clears its picture
+				Picasso.With(Activity).Load((string)null).Into(view.FindViewById<ImageView>(Resource.Id.ivBullet));
+			}
 
 			// Sku/Name
 			view.FindViewById<TextView>(Resource.Id.lblSkuName).Text = "#" + item.Sku + " " + item.Name;

@@ -168,13 +168,12 @@ namespace FenviTra.Android.Fragments.Home
 			task.OnSucess(ProgressDialogActivity, (Task<MyInfoViewModel> response) =>
 			{
 
-				// This runs before the null check, so push registration reads user.Id ahead of it.
 				var user = response.Result;
-
-				Plugin.PushNotifications.CrossPushNotifications.Current.Register(new string[] { user.Id });
 
 				if (user != null)
 				{
+					Plugin.PushNotifications.CrossPushNotifications.Current.Register(new string[] { user.Id });
+
 					// A null preference means the user has never answered. Once either button is
 					// pressed it is saved, so the prompt does not come back.
 					if (user.ShouldReceiveMarketingUpdates == null)

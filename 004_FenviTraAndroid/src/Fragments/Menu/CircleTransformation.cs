@@ -32,7 +32,7 @@ namespace FenviTra.Android.Fragments.Menu
                 // CreateBitmap returns the same instance it must stay alive.
                 source.Recycle();
             }
-            var bitmap = Bitmap.CreateBitmap(size, size, source.GetConfig());
+            var bitmap = Bitmap.CreateBitmap(size, size, squaredBitmap.GetConfig());
 
             var canvas = new Canvas(bitmap);
             var paint = new Paint();

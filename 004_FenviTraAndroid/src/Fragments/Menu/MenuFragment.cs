@@ -179,7 +179,7 @@ namespace FenviTra.Android.Fragments.Menu
         {
             //download all pdfs
             var pdfs = _mainMenuList.Where(i => i.Type == SectionType.Pdf);
-            var webClient = new HttpClient();
+            using var webClient = new HttpClient();
             var documentsFolder = System.Environment.GetFolderPath(System.Environment.SpecialFolder.MyDocuments);
 
             foreach (SectionMobileViewModel i in pdfs)
@@ -374,6 +374,10 @@ namespace FenviTra.Android.Fragments.Menu
             {
                 CurrentView.FindViewById<TextView>(Resource.Id.lblNew).Visibility = ViewStates.Visible;
             }
+            else
+            {
+                CurrentView.FindViewById<TextView>(Resource.Id.lblNew).Visibility = ViewStates.Gone;
+            }
 
             return CurrentView;
         }
@@ -391,6 +395,9 @@ namespace FenviTra.Android.Fragments.Menu
                 _adapterSubsection = new CustomListAdapter<CaliberMobileViewModel>(response.Result, GetReloadingView);
                 _adapterSubsection.NoContentText = "Nothing Found";
                 lvMenu.Adapter = _adapterSubsection;
+                // The ticked filters, or the search text, still apply to the new list.
+                Toggle();
+                if (!string.IsNullOrEmpty(txtSearch.Text)) Filter();
             });
 
             // Set straight away so UpdateMenu can reload this section while the response is
@@ -539,8 +546,11 @@ namespace FenviTra.Android.Fragments.Menu
 
         private void Filter()
         {
-            // Before the main menu has loaded no adapter exists, so typing does nothing.
-            if (_adapter == null)
+            // Before the main menu, or the section list on show, has loaded no adapter exists,
+            // so typing does nothing.
+            if (_adapter == null || (_type == SectionType.ReloadingData && _adapterSubsection == null)
+                || (_type == SectionType.BulletGuide && _adapterGuideSection == null)
+                || (_type == SectionType.PdfCollection && _adapterPdfCollectionSection == null))
             {
                 return;
             }

@@ -100,7 +100,8 @@ namespace FenviTra.Android.Fragments.Notifications
 		{
 			View row = convertView;
 
-			if (row == null)
+			// A recycled row may carry the read style, so an unread item gets a fresh row.
+			if (row == null || !item.IsRead)
 			{
 				row = Activity.LayoutInflater.Inflate(Resource.Layout.item_notifications, null);
 

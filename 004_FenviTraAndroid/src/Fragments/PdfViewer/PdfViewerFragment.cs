@@ -98,9 +98,8 @@ namespace FenviTra.Android.Fragments.PdfViewer
                 wvPdfViewer.LoadUrl(@"javascript:(function() { document.querySelector('[role=""toolbar""]').remove();})()");
             }));
             var google = "https://docs.google.com/gview?embedded=true&url=";
-            // The PDF url is appended unencoded, so a url containing its own query string can be
-            // split by the viewer's parameters.
-            wvPdfViewer.LoadUrl(google + url);
+            // The PDF url is encoded, so its own query string stays part of it.
+            wvPdfViewer.LoadUrl(google + System.Uri.EscapeDataString(url));
         }
         #endregion
         #region Events

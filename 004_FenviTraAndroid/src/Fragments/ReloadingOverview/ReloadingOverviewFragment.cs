@@ -349,7 +349,8 @@ namespace FenviTra.Android.Fragments.ReloadingOverview
         }
         /// <summary>
         /// The button is swapped for a spinner while the request runs, which stops repeat taps. The
-        /// local Favorite flag and the icon change only after the server confirms.
+        /// local Favorite flag and the icon change only after the server confirms; a failure brings
+        /// the button back.
         /// </summary>
         void AddAddFavoriteClickEvent()
         {
@@ -363,7 +364,7 @@ namespace FenviTra.Android.Fragments.ReloadingOverview
                     if (_caliber.Favorite)
                     {
                         Task t = new ServiceApi(false).RemoveFavoriteCaliber(_caliber.Id);
-                        t.HandleError(ProgressDialogActivity);
+                        t.HandleError(ProgressDialogActivity, true, failed => ProgressDialogActivity.RunOnUiThread(() => { pbFavorite.Visibility = ViewStates.Gone; btnMyFavorite.Visibility = ViewStates.Visible; }));
                         t.OnSucess(ProgressDialogActivity, response =>
                         {
                             _caliber.Favorite = false;
@@ -375,7 +376,7 @@ namespace FenviTra.Android.Fragments.ReloadingOverview
                     else
                     {
                         Task t = new ServiceApi(false).SetFavoriteCaliber(_caliber.Id);
-                        t.HandleError(ProgressDialogActivity);
+                        t.HandleError(ProgressDialogActivity, true, failed => ProgressDialogActivity.RunOnUiThread(() => { pbFavorite.Visibility = ViewStates.Gone; btnMyFavorite.Visibility = ViewStates.Visible; }));
                         t.OnSucess(ProgressDialogActivity, response =>
                         {
                             _caliber.Favorite = true;

@@ -159,7 +159,7 @@ namespace FenviTra.Shared.Service
         /// </summary>
         public async Task RefreshTokenSuccess(string accessToken, string oldToken)
         {
-            HttpClient httpClient = new HttpClient
+            using HttpClient httpClient = new HttpClient
             {
                 BaseAddress = new Uri(PortalURL)
             };
@@ -168,15 +168,16 @@ namespace FenviTra.Shared.Service
             // When offline, no request is made and a plain Exception is thrown.
             if (CrossConnectivity.Current.IsConnected)
             {
-                var task = httpClient.GetAsync(PortalURL + "/api/account/TokenRefreshSuccess?oldToken=" + oldToken);
+                Func<Task<HttpResponseMessage>> task = () => httpClient.GetAsync(PortalURL + "/api/account/TokenRefreshSuccess?oldToken=" + oldToken);
 
-                // Up to two retries on WebException or IOException, waiting 2^attempt seconds: 2 s
-                // and then 4 s. Other exceptions propagate at once.
+                // Up to two retries on a network failure (WebException, IOException or
+                // HttpRequestException), each sending the request again after 2^attempt seconds:
+                // 2 s and then 4 s. Other exceptions propagate at once.
                 HttpResponseMessage response = await Policy.Handle<System.Net.WebException>()
-          .Or<System.IO.IOException>().WaitAndRetryAsync(2, retryAttempt => TimeSpan.FromSeconds(Math.Pow(2, retryAttempt)))
+          .Or<System.IO.IOException>().Or<HttpRequestException>().WaitAndRetryAsync(2, retryAttempt => TimeSpan.FromSeconds(Math.Pow(2, retryAttempt)))
           .ExecuteAsync(async () =>
           {
-              return await task;
+              return await task();
           });
                 string results = await response.Content.ReadAsStringAsync();
 
@@ -200,7 +201,7 @@ namespace FenviTra.Shared.Service
         public async Task<AccessTokenResponse> Register(string username, string firstName, string lastName, string password,
             string confirmPassword, bool receiveUpdates, string melvalioUserId = null, bool isAnonymousApple = false)
         {
-            HttpClient httpClient = new HttpClient
+            using HttpClient httpClient = new HttpClient
             {
                 BaseAddress = new Uri(PortalURL)
             };
@@ -225,13 +226,14 @@ namespace FenviTra.Shared.Service
 
             if (CrossConnectivity.Current.IsConnected)
             {
-                var task = httpClient.PostAsync(PortalURL + (isAnonymousApple ? "/api/Account/RegisterAnonymous" : "/api/Account/Register"), new FormUrlEncodedContent(loginData));
-                // Same retry rule as in RefreshTokenSuccess: two retries, after 2 s and then 4 s.
+                Func<Task<HttpResponseMessage>> task = () => httpClient.PostAsync(PortalURL + (isAnonymousApple ? "/api/Account/RegisterAnonymous" : "/api/Account/Register"), new FormUrlEncodedContent(loginData));
+                // Same retry rule as in RefreshTokenSuccess: two retries, after 2 s and then 4 s,
+                // each posting the form again.
                 var response = await Policy.Handle<WebException>()
-                .Or<System.IO.IOException>().WaitAndRetryAsync(2, retryAttempt => TimeSpan.FromSeconds(Math.Pow(2, retryAttempt)))
+                .Or<System.IO.IOException>().Or<HttpRequestException>().WaitAndRetryAsync(2, retryAttempt => TimeSpan.FromSeconds(Math.Pow(2, retryAttempt)))
                 .ExecuteAsync(async () =>
                {
-                   return await task;
+                   return await task();
                }); ;
                 // The body is read before the status check because it serves as the error payload
                 // on failure and as the token response on success.
