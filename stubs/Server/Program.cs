@@ -42,7 +42,7 @@ namespace Server
             app.Use(async (c, next) =>
             {
                 await store.Gate.WaitAsync();
-                try { await next(); }
+                try { if (store.Down.Contains(c.Request.Path)) c.Response.StatusCode = 503; else await next(); }
                 catch (Refusal r) { await Json(r.Body, r.Status).ExecuteAsync(c); }
                 finally { store.Gate.Release(); }
             });

@@ -83,6 +83,9 @@ namespace Server
         public Dictionary<string, (DateTime? Read, DateTime? Dismissed)> NotificationStates = new Dictionary<string, (DateTime?, DateTime?)>();
         readonly Dictionary<string, (string UserId, DateTime ExpiresUtc)> tokens = new Dictionary<string, (string, DateTime)>();
 
+        /// <summary>Paths answered 503, as a server that is down would (only a test sets them).</summary>
+        public HashSet<string> Down = new HashSet<string>();
+
         /// <summary>One request (or one test call) at a time.</summary>
         public readonly SemaphoreSlim Gate = new SemaphoreSlim(1, 1);
 
@@ -388,7 +391,10 @@ namespace Server
                 throw new Refusal(400, "A required field is missing.");
             var state = States.FirstOrDefault(s => s.Id == model.StateProvinceId) ?? throw new Refusal(400, "The state is not valid.");
             var country = Countries.FirstOrDefault(c => c.Id == model.CountryId) ?? throw new Refusal(400, "The country is not valid.");
+            if (!new[] { state.Abbreviation, state.Name }.Contains(model.StateProvinceName, StringComparer.OrdinalIgnoreCase))
+                throw new Refusal(400, "The state name does not match the state.");
             var saved = JObject.FromObject(model).ToObject<AddressViewModel>();
+            saved.StateProvinceName = state.Abbreviation;
             saved.CountryName = country.Name;
             if (model.Id == 0)
                 saved.Id = Addresses.Select(a => a.Id).DefaultIfEmpty().Max() + 1;

@@ -131,6 +131,14 @@ namespace Tests.AndroidExtensions
             Assert.Equal(1, loads);
             Assert.Equal("b", Assert.IsType<TextView>(rows[1]).Text);
             Assert.IsType<ProgressBar>(rows[2]);
+
+            // Drawn again before more items arrive, the last row does not ask again; a longer list does.
+            Device.Invoke(adapter.NotifyDataSetChanged);
+            Device.WaitForIdle(Timeout);
+            Assert.Equal(1, loads);
+            Device.Invoke(() => { adapter.Items.Add("d"); adapter.NotifyDataSetChanged(); });
+            Device.WaitForIdle(Timeout);
+            Assert.Equal(2, loads);
         }
 
         [Fact]

@@ -1,5 +1,6 @@
 using System.Linq;
 using Android.App;
+using Android.Text;
 using Android.Widget;
 using Tests.Support;
 using Xunit;
@@ -18,6 +19,8 @@ namespace Tests.App
         string MyAccount(AppSession app)
         {
             var email = server.SignInNewUser().GetAwaiter().GetResult();
+            // Signed out again, so the app signs in through Login and Password as the user does.
+            Plugin.Settings.CrossSettings.Current.Clear();
             app.OpenMain(email);
             Assert.Contains("fragments: MenuFragment MyAccountFragment", app.Run("click btnMore", "click llMyAccount"));
             return email;
@@ -68,7 +71,14 @@ namespace Tests.App
         {
             using var app = new AppSession(server);
             var email = MyAccount(app);
-            var screen = app.Run("click rlUpdatePassword", "type txtOldPassword " + ServerFixture.UserPassword, "type txtNewPassword N3wPassword", "click btnUpdatePassword");
+            // The user's info failed to load: the email kept at sign-in goes with the update.
+            server.Store.Down.Add("/melvalio/api/users/me");
+            try { app.Run("click rlUpdatePassword", "dialog Ok"); }
+            finally { server.Store.Down.Clear(); }
+            app.Run("click btnOldShowHide", "click btnNewShowHide");
+            Assert.Equal(InputTypes.ClassText | InputTypes.TextVariationVisiblePassword, Device.Invoke(() => Device.CurrentActivity.FindViewById<EditText>(R.Id.txtOldPassword).InputType));
+            Assert.Equal(InputTypes.ClassText | InputTypes.TextVariationVisiblePassword, Device.Invoke(() => Device.CurrentActivity.FindViewById<EditText>(R.Id.txtNewPassword).InputType));
+            var screen = app.Run("type txtOldPassword " + ServerFixture.UserPassword, "type txtNewPassword N3wPassword", "click btnUpdatePassword");
             Assert.Contains("txtOldPassword EditText \"\"", screen);
             Assert.Contains("txtNewPassword EditText \"\"", screen);
             Assert.Contains(Message("Success", "Password successfully updated."), screen);
@@ -110,6 +120,15 @@ namespace Tests.App
             Assert.StartsWith("activity: MyAddressesActivity", list);
             Assert.Contains("[0] name=\"Nia New\" | address1=\"1 Main St\" | citystatezip=\"Austin, TX 73701-1234\" | country=\"United States\"", list);
             Assert.Single(server.Store.Addresses, a => a.CustomerId == customer.Id);
+
+            // The state list failed when the form opened; a state picked later still saves.
+            server.Store.Down.Add("/melvalio/api/addresses/states");
+            try { app.Run("click btnAdd", "dialog Ok"); }
+            finally { server.Store.Down.Clear(); }
+            app.Run("type txtFirstName Nia", "type txtLastName New", "type txtAddress1 2 Main St", "type txtCity Austin", "type txtZip 73701",
+                "type txtPhoneNumber 512-555-0101", "click llSelectState", "row lvSelectList 2", "click llSelectCountry", "row lvSelectList 0");
+            Assert.StartsWith("activity: MyAddressesActivity", app.Run("click btnSave"));
+            Assert.Equal(2, server.Store.Addresses.Count(a => a.CustomerId == customer.Id));
         }
 
         [Fact]

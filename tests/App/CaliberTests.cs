@@ -96,6 +96,12 @@ namespace Tests.App
             Assert.Empty(favorites);
             Assert.Equal(R.Drawable.star_off, Star(app));
             Assert.Contains("No Favorites Yet.", app.Run("click btnFavorites"));
+
+            // A failed request brings the star back for another try.
+            server.Store.Down.Add("/api/Calibers/FavoriteAdd");
+            try { Assert.Contains("btnMyFavorite ImageButton\n", app.Run(Link + "c-308", "click btnMyFavorite", "dialog Ok").Replace("\r", "")); }
+            finally { server.Store.Down.Clear(); }
+            Assert.Empty(favorites);
         }
 
         [Fact]

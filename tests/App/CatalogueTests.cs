@@ -47,6 +47,11 @@ namespace Tests.App
             var editions = app.SignIn(server.SignInNewUser().GetAwaiter().GetResult());
             Assert.DoesNotContain("lblMine", editions);
             Assert.Contains("llExtras LinearLayout gone", editions);
+
+            // The owned markers are optional: editions still load when the purchases request fails.
+            server.Store.Down.Add("/api/Calibers/PurchasedList");
+            try { Assert.Contains("[1] lblName=\"2019 Edition\"", app.Run("start EditionsActivity", "dialog Ok")); }
+            finally { server.Store.Down.Clear(); }
         }
 
         [Fact]
@@ -94,6 +99,9 @@ namespace Tests.App
             Assert.Contains("fragments: MenuFragment ReloadingOverviewFragment", overview);
             Assert.Contains("lblCaliberName TextView \"44 Magnum\"", overview);
             Assert.Contains("lblSection TextView \"Handgun Cartridges\"", overview);
+
+            // Opened with no section, the picker shows the (here empty) handgun list.
+            Assert.Contains("[0] \"Nothing Found\"", app.Run("start SelectSectionActivity"));
         }
 
         [Fact]
@@ -144,21 +152,31 @@ namespace Tests.App
         }
 
         [Fact]
+        public void DrawerSearchOverASectionThatFailedToLoadDoesNothing()
+        {
+            using var app = new AppSession(server);
+            app.OpenMain();
+            server.Store.Down.Add("/api/Calibers/MobileList");
+            try { Assert.Contains("lvMenu ListView rows=0", app.Run("click btnMenu", "row lvMenu 1", "dialog Ok", "type txtSearch 30")); }
+            finally { server.Store.Down.Clear(); }
+        }
+
+        [Fact]
         public void PdfsOpenFromHomeDrawerSectionAndCollection()
         {
             using var app = new AppSession(server);
             app.OpenMain();
             const string viewer = "https://docs.google.com/gview?embedded=true&url=";
             Assert.Contains("lblTitle TextView \"Introduction\"", app.Run("row gvSections 0"));
-            Assert.Equal(viewer + server.Url + "/files/intro-2024.pdf", PdfUrl());
+            Assert.Equal(viewer + Uri.EscapeDataString(server.Url + "/files/intro-2024.pdf"), PdfUrl());
 
             app.Run("back");
             Assert.Contains("fragments: MenuFragment PdfViewerFragment", app.Run("click btnMenu", "row lvMenu 0"));
-            Assert.Equal(viewer + server.Url + "/files/intro-2024.pdf", PdfUrl());
+            Assert.Equal(viewer + Uri.EscapeDataString(server.Url + "/files/intro-2024.pdf"), PdfUrl());
 
             Assert.Contains("[0] lblCaliber=\"Powder Burn Rates\"", app.Run("click btnMenu", "row lvMenu 5", "type txtSearch burn"));
             Assert.Contains("lblTitle TextView \"\"", app.Run("row lvMenu 0"));
-            Assert.Equal(viewer + server.Url + "/files/burn-rates.pdf", PdfUrl());
+            Assert.Equal(viewer + Uri.EscapeDataString(server.Url + "/files/burn-rates.pdf"), PdfUrl());
         }
 
         [Fact]

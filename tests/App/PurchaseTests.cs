@@ -46,13 +46,17 @@ namespace Tests.App
         }
 
         [Fact]
-        public void TooFewPointsAreRefusedByTheServer()
+        public void TooFewPointsOrNoneKnownLeadToTheCheckout()
         {
             using var app = Main(out var email, e => server.Store.GrantPoints(e, 100));
-            OpenPurchase(app);
-            var screen = app.Run("click llPurchaseCartridge");
-            Assert.Contains("message=\"You do not have enough points for this caliber.\"", screen);
+            Assert.Contains("lblGetUsePoints TextView \"Buy Now\"", OpenPurchase(app));
+            Assert.StartsWith("activity: MultiSelectActivity", app.Run("click llPurchaseCartridge"));
             Assert.Empty(server.Store.UserByEmail(email).Purchased);
+
+            // The points request fails: the option still leads to the checkout.
+            server.Store.Down.Add("/melvalio/api/reward-points/current");
+            try { Assert.StartsWith("activity: MultiSelectActivity", app.Run("back", "back", "click rlSelectWeight", "dialog Ok", "click llPurchaseCartridge")); }
+            finally { server.Store.Down.Clear(); }
         }
 
         [Fact]
@@ -98,6 +102,9 @@ namespace Tests.App
             screen = app.Run("row lvMultiItems 3");
             Assert.Contains("message=\"You have selected enough to unlock this edition. Proceed to checkout?\" buttons=[Checkout],[Cancel]", screen);
             Assert.Contains("caliberIds=c-308%2C%20c-223&", app.Run("dialog Checkout"));
+
+            // Opened for no caliber, nothing starts out selected.
+            Assert.Contains("lblSelectedCount TextView \"0\"", app.Run("start MultiSelectActivity PointPrice=4.99"));
         }
 
         [Fact]

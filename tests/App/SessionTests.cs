@@ -78,7 +78,7 @@ namespace Tests.App
                 Device.CurrentActivity.FindViewById<ImageButton>(Resource.Id.btnShowHide).ImageResource));
 
             app.Run("click btnShowHide");
-            Assert.Equal((InputTypes.TextVariationVisiblePassword, Resource.Drawable.hide), State());
+            Assert.Equal((InputTypes.ClassText | InputTypes.TextVariationVisiblePassword, Resource.Drawable.hide), State());
             app.Run("click btnShowHide");
             Assert.Equal((InputTypes.ClassText | InputTypes.TextVariationPassword, Resource.Drawable.visible), State());
             Assert.StartsWith("activity: LoginActivity", app.Run("click btnBack"));
@@ -109,7 +109,9 @@ namespace Tests.App
         {
             using var app = new AppSession(server);
             AtRegister(app, "ann.lee@example.com");
-            var screen = app.Run("type txtFirstName Ann", "type txtLastName Lee", "type txtPassword Passw0rd!", "switch swReceiveUpdates on", "click btnRegister");
+            var screen = app.Run("type txtFirstName Ann", "type txtLastName Lee", "type txtPassword Passw0rd!", "type txtConfirmPassword Passw0rd?", "click btnRegister");
+            Assert.Contains(Dialog("Error", "The password and the confirmation do not match."), screen);
+            screen = app.Run("dialog Ok", "type txtConfirmPassword Passw0rd!", "switch swReceiveUpdates on", "click btnRegister");
             Assert.StartsWith("activity: EditionsActivity", screen);
             var user = server.Store.UserByEmail("ann.lee@example.com");
             Assert.True(user.ShouldReceiveMarketingUpdates);

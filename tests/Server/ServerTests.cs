@@ -54,6 +54,34 @@ namespace Tests.Server
         }
 
         [Fact]
+        public async Task ADroppedConnectionIsSentAgain()
+        {
+            var token = await fx.SignIn();
+            using (var front = new FlakyFront(fx.Url))
+            {
+                new NotificationsConfiguration(front.Url);
+                try { Assert.NotEmpty(await new NotificationService(token).GetAllAsync()); }
+                finally { fx.Point(); }
+                Assert.Equal(2, front.Connections);
+            }
+            using (var front = new FlakyFront(fx.Url))
+            {
+                Environment.SetEnvironmentVariable("FENVITRA_SERVER_URL", front.Url);
+                try { await Api.RefreshTokenSuccess(token, token); }
+                finally { fx.Point(); }
+                Assert.Equal(2, front.Connections);
+            }
+            using (var front = new FlakyFront(fx.Url))
+            {
+                var email = "retry." + Guid.NewGuid().ToString("N").Substring(0, 8) + "@example.com";
+                Environment.SetEnvironmentVariable("FENVITRA_SERVER_URL", front.Url);
+                try { await Api.Register(email, "Re", "Try", ServerFixture.UserPassword, ServerFixture.UserPassword, false); }
+                finally { fx.Point(); }
+                Assert.NotNull(fx.Store.UserByEmail(email));
+            }
+        }
+
+        [Fact]
         public async Task RegisterSignsInAndRefusesATakenEmail()
         {
             var email = await fx.SignInNewUser();
