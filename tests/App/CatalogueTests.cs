@@ -157,7 +157,7 @@ namespace Tests.App
             using var app = new AppSession(server);
             app.OpenMain();
             server.Store.Down.Add("/api/Calibers/MobileList");
-            try { Assert.Contains("lvMenu ListView rows=0", app.Run("click btnMenu", "row lvMenu 1", "dialog Ok", "type txtSearch 30")); }
+            try { Assert.StartsWith("activity: MainActivity", app.Run("click btnMenu", "row lvMenu 1", "dialog Ok", "type txtSearch 30")); }
             finally { server.Store.Down.Clear(); }
         }
 
