@@ -250,10 +250,9 @@ namespace FenviTra.Android
 
         public DownloaderResponse Load(global::Android.Net.Uri uri, int p1)
         {
-            var client = _imageClient;
             // Blocks Picasso's worker thread until the stream opens. The response is flagged as
             // not cached, with length 0 meaning unknown.
-            var stream = Obnolia.Extensions.AsyncTask.RunSync(() => client.GetStreamAsync(uri.ToString()));
+            var stream = Obnolia.Extensions.AsyncTask.RunSync(() => _imageClient.GetStreamAsync(uri.ToString()));
             return new DownloaderResponse(stream, false, 0);
         }
 

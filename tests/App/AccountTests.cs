@@ -72,9 +72,7 @@ namespace Tests.App
             using var app = new AppSession(server);
             var email = MyAccount(app);
             // The user's info failed to load: the email kept at sign-in goes with the update.
-            server.Store.Down.Add("/melvalio/api/users/me");
-            try { app.Run("click rlUpdatePassword", "dialog Ok"); }
-            finally { server.Store.Down.Clear(); }
+            app.RunWhileDown("/melvalio/api/users/me", "click rlUpdatePassword", "dialog Ok");
             app.Run("click btnOldShowHide", "click btnNewShowHide");
             Assert.Equal(InputTypes.ClassText | InputTypes.TextVariationVisiblePassword, Device.Invoke(() => Device.CurrentActivity.FindViewById<EditText>(R.Id.txtOldPassword).InputType));
             Assert.Equal(InputTypes.ClassText | InputTypes.TextVariationVisiblePassword, Device.Invoke(() => Device.CurrentActivity.FindViewById<EditText>(R.Id.txtNewPassword).InputType));
@@ -122,9 +120,7 @@ namespace Tests.App
             Assert.Single(server.Store.Addresses, a => a.CustomerId == customer.Id);
 
             // The state list failed when the form opened; a state picked later still saves.
-            server.Store.Down.Add("/melvalio/api/addresses/states");
-            try { app.Run("click btnAdd", "dialog Ok"); }
-            finally { server.Store.Down.Clear(); }
+            app.RunWhileDown("/melvalio/api/addresses/states", "click btnAdd", "dialog Ok");
             app.Run("type txtFirstName Nia", "type txtLastName New", "type txtAddress1 2 Main St", "type txtCity Austin", "type txtZip 73701",
                 "type txtPhoneNumber 512-555-0101", "click llSelectState", "row lvSelectList 2", "click llSelectCountry", "row lvSelectList 0");
             Assert.StartsWith("activity: MyAddressesActivity", app.Run("click btnSave"));

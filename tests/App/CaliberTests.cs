@@ -98,9 +98,7 @@ namespace Tests.App
             Assert.Contains("No Favorites Yet.", app.Run("click btnFavorites"));
 
             // A failed request brings the star back for another try.
-            server.Store.Down.Add("/api/Calibers/FavoriteAdd");
-            try { Assert.Contains("btnMyFavorite ImageButton\n", app.Run(Link + "c-308", "click btnMyFavorite", "dialog Ok").Replace("\r", "")); }
-            finally { server.Store.Down.Clear(); }
+            Assert.Contains("btnMyFavorite ImageButton\n", app.RunWhileDown("/api/Calibers/FavoriteAdd", Link + "c-308", "click btnMyFavorite", "dialog Ok").Replace("\r", ""));
             Assert.Empty(favorites);
         }
 

@@ -49,9 +49,7 @@ namespace Tests.App
             Assert.Contains("llExtras LinearLayout gone", editions);
 
             // The owned markers are optional: editions still load when the purchases request fails.
-            server.Store.Down.Add("/api/Calibers/PurchasedList");
-            try { Assert.Contains("[1] lblName=\"2019 Edition\"", app.Run("start EditionsActivity", "dialog Ok")); }
-            finally { server.Store.Down.Clear(); }
+            Assert.Contains("[1] lblName=\"2019 Edition\"", app.RunWhileDown("/api/Calibers/PurchasedList", "start EditionsActivity", "dialog Ok"));
         }
 
         [Fact]
@@ -156,9 +154,7 @@ namespace Tests.App
         {
             using var app = new AppSession(server);
             app.OpenMain();
-            server.Store.Down.Add("/api/Calibers/MobileList");
-            try { Assert.StartsWith("activity: MainActivity", app.Run("click btnMenu", "row lvMenu 1", "dialog Ok", "type txtSearch 30")); }
-            finally { server.Store.Down.Clear(); }
+            Assert.StartsWith("activity: MainActivity", app.RunWhileDown("/api/Calibers/MobileList", "click btnMenu", "row lvMenu 1", "dialog Ok", "type txtSearch 30"));
         }
 
         [Fact]

@@ -54,9 +54,8 @@ namespace Tests.App
             Assert.Empty(server.Store.UserByEmail(email).Purchased);
 
             // The points request fails: the option still leads to the checkout.
-            server.Store.Down.Add("/melvalio/api/reward-points/current");
-            try { Assert.StartsWith("activity: MultiSelectActivity", app.Run("back", "back", "click rlSelectWeight", "dialog Ok", "click llPurchaseCartridge")); }
-            finally { server.Store.Down.Clear(); }
+            Assert.StartsWith("activity: MultiSelectActivity",
+                app.RunWhileDown("/melvalio/api/reward-points/current", "back", "back", "click rlSelectWeight", "dialog Ok", "click llPurchaseCartridge"));
         }
 
         [Fact]

@@ -26,6 +26,14 @@ namespace Tests.Support
         /// <summary>Runs each command in turn and returns the last screen; fails the test on an `error:` line.</summary>
         public string Run(params string[] commands) => commands.Aggregate("", (_, command) => Checked(Host.Run(command)));
 
+        /// <summary>Runs the commands while the server answers <paramref name="path"/> as down (503); returns the last screen.</summary>
+        public string RunWhileDown(string path, params string[] commands)
+        {
+            Server.Store.Down.Add(path);
+            try { return Run(commands); }
+            finally { Server.Store.Down.Remove(path); }
+        }
+
         static string Checked(string screen) => screen.Split('\n').Any(line => line.StartsWith("error: "))
             ? throw new Xunit.Sdk.XunitException("An exception escaped on the UI thread:\n" + screen) : screen;
 
