@@ -1,4 +1,4 @@
-// Stand-in for the Melvalio API (sign-in, users, ecom customers, addresses, reward points) that 006's
+// Stand-in for the Melvalio API (sign-in, users, ecom customers, addresses, reward points) that Brivira's
 // Melvalio SDK calls under /melvalio; failures answer {"Message": "..."}.
 using System.Linq;
 using System.Threading.Tasks;

@@ -25,7 +25,7 @@ using Xunit;
 
 namespace Tests.Server
 {
-    /// <summary>ServiceApi, the Melvalio SDK and 002's NotificationService called as the app calls them, against the server stand-in.</summary>
+    /// <summary>ServiceApi, the Melvalio SDK and Notifications.SDK's NotificationService called as the app calls them, against the server stand-in.</summary>
     public class ServerTests : IClassFixture<ServerFixture>
     {
         readonly ServerFixture fx;
