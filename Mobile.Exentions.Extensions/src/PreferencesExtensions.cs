@@ -8,16 +8,16 @@ namespace Mobile.Exentions.Extensions
         public static void SetJson<T>(string key, T value)
         {
             // Preferences stores only simple types, so the object is kept as a JSON string.
-            var checkValue= JsonConvert.SerializeObject(value);
-            Preferences.Set(key,checkValue);
+            var json= JsonConvert.SerializeObject(value);
+            Preferences.Set(key,json);
         }
 
         public static T GetFromJson<T>(string key)
         {
             // A missing key yields an empty string, which still goes to the deserializer.
-            var checkResult =Preferences.Get(key,"");
+            var json =Preferences.Get(key,"");
             
-            return JsonConvert.DeserializeObject<T>(checkResult);
+            return JsonConvert.DeserializeObject<T>(json);
         }
     }
 }
