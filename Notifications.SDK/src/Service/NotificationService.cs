@@ -122,7 +122,7 @@ namespace Notifications.SDK.Service
 
             {
                 // The request is started inside the policy, so each retry sends it again.
-                Func<Task<HttpResponseMessage>> httpClientResult = () => client.GetAsync($"/api/Notifications");
+                Func<Task<HttpResponseMessage>> sendRequest = () => client.GetAsync($"/api/Notifications");
 
                 // Back-off is 2^attempt seconds. Only network failures (WebException, IOException
                 // and HttpRequestException) are handled, and any other exception type passes
@@ -132,7 +132,7 @@ namespace Notifications.SDK.Service
                      .Or<IOException>().Or<HttpRequestException>()
                      .WaitAndRetryAsync(RetryCount, retryAttempt =>
                      TimeSpan.FromSeconds(Math.Pow(2, retryAttempt)))
-                     .ExecuteAsync(async () => await httpClientResult());
+                     .ExecuteAsync(async () => await sendRequest());
 
                 if (!httpResponse.IsSuccessStatusCode)
                 {
@@ -151,14 +151,14 @@ namespace Notifications.SDK.Service
             using (var client = await GetBaseClientAsync())
 
             {
-                Func<Task<HttpResponseMessage>> httpClientResult = () => client.GetAsync($"/api/Notifications/System");
+                Func<Task<HttpResponseMessage>> sendRequest = () => client.GetAsync($"/api/Notifications/System");
 
                 var httpResponse = await Policy
                     .Handle<WebException>()
                     .Or<IOException>().Or<HttpRequestException>()
                     .WaitAndRetryAsync(RetryCount, retryAttempt =>
                     TimeSpan.FromSeconds(Math.Pow(2, retryAttempt)))
-                    .ExecuteAsync(async () => await httpClientResult());
+                    .ExecuteAsync(async () => await sendRequest());
 
                 if (!httpResponse.IsSuccessStatusCode)
                 {
@@ -178,14 +178,14 @@ namespace Notifications.SDK.Service
             using (var client = await GetBaseClientAsync())
 
             {
-                Func<Task<HttpResponseMessage>> httpClientResult = () => client.GetAsync($"/api/Notifications/{id}");
+                Func<Task<HttpResponseMessage>> sendRequest = () => client.GetAsync($"/api/Notifications/{id}");
 
                 var httpResponse = await Policy
                     .Handle<WebException>()
                     .Or<IOException>().Or<HttpRequestException>()
                     .WaitAndRetryAsync(RetryCount, retryAttempt =>
                     TimeSpan.FromSeconds(Math.Pow(2, retryAttempt)))
-                    .ExecuteAsync(async () => await httpClientResult());
+                    .ExecuteAsync(async () => await sendRequest());
 
                 if (!httpResponse.IsSuccessStatusCode)
                 {
@@ -201,14 +201,14 @@ namespace Notifications.SDK.Service
             using (var client = await GetBaseClientAsync())
 
             {
-                Func<Task<HttpResponseMessage>> httpClientResult = () => client.GetAsync($"/api/Notifications/System/{id}");
+                Func<Task<HttpResponseMessage>> sendRequest = () => client.GetAsync($"/api/Notifications/System/{id}");
 
                 var httpResponse = await Policy
                     .Handle<WebException>()
                     .Or<IOException>().Or<HttpRequestException>()
                     .WaitAndRetryAsync(RetryCount, retryAttempt =>
                     TimeSpan.FromSeconds(Math.Pow(2, retryAttempt)))
-                    .ExecuteAsync(async () => await httpClientResult());
+                    .ExecuteAsync(async () => await sendRequest());
 
                 if (!httpResponse.IsSuccessStatusCode)
                 {
@@ -224,14 +224,14 @@ namespace Notifications.SDK.Service
             using (var client = await GetBaseClientAsync())
 
             {
-                Func<Task<HttpResponseMessage>> httpClientResult = () => client.GetAsync($"/api/Notifications/UnreadCount");
+                Func<Task<HttpResponseMessage>> sendRequest = () => client.GetAsync($"/api/Notifications/UnreadCount");
 
                 var httpResponse = await Policy
                     .Handle<WebException>()
                     .Or<IOException>().Or<HttpRequestException>()
                     .WaitAndRetryAsync(RetryCount, retryAttempt =>
                     TimeSpan.FromSeconds(Math.Pow(2, retryAttempt)))
-                    .ExecuteAsync(async () => await httpClientResult());
+                    .ExecuteAsync(async () => await sendRequest());
 
                 if (!httpResponse.IsSuccessStatusCode)
                 {
@@ -250,14 +250,14 @@ namespace Notifications.SDK.Service
             using (var client = await GetBaseClientAsync())
 
             {
-                Func<Task<HttpResponseMessage>> httpClientResult = () => client.GetAsync($"/api/Notifications/{id}/MarkAsRead");
+                Func<Task<HttpResponseMessage>> sendRequest = () => client.GetAsync($"/api/Notifications/{id}/MarkAsRead");
 
                 var httpResponse = await Policy
                     .Handle<WebException>()
                     .Or<IOException>().Or<HttpRequestException>()
                     .WaitAndRetryAsync(RetryCount, retryAttempt =>
                     TimeSpan.FromSeconds(Math.Pow(2, retryAttempt)))
-                    .ExecuteAsync(async () => await httpClientResult());
+                    .ExecuteAsync(async () => await sendRequest());
 
                 if (!httpResponse.IsSuccessStatusCode)
                 {
@@ -272,14 +272,14 @@ namespace Notifications.SDK.Service
             using (var client = await GetBaseClientAsync())
 
             {
-                Func<Task<HttpResponseMessage>> httpClientResult = () => client.GetAsync($"/api/Notifications/MarkAllAsRead");
+                Func<Task<HttpResponseMessage>> sendRequest = () => client.GetAsync($"/api/Notifications/MarkAllAsRead");
 
                 var httpResponse = await Policy
                     .Handle<WebException>()
                     .Or<IOException>().Or<HttpRequestException>()
                     .WaitAndRetryAsync(RetryCount, retryAttempt =>
                     TimeSpan.FromSeconds(Math.Pow(2, retryAttempt)))
-                    .ExecuteAsync(async () => await httpClientResult());
+                    .ExecuteAsync(async () => await sendRequest());
 
                 if (!httpResponse.IsSuccessStatusCode)
                 {
@@ -294,14 +294,14 @@ namespace Notifications.SDK.Service
             using (var client = await GetBaseClientAsync())
 
             {
-                Func<Task<HttpResponseMessage>> httpClientResult = () => client.GetAsync($"/api/Notifications/{id}/Dismiss");
+                Func<Task<HttpResponseMessage>> sendRequest = () => client.GetAsync($"/api/Notifications/{id}/Dismiss");
 
                 var httpResponse = await Policy
                     .Handle<WebException>()
                     .Or<IOException>().Or<HttpRequestException>()
                     .WaitAndRetryAsync(RetryCount, retryAttempt =>
                     TimeSpan.FromSeconds(Math.Pow(2, retryAttempt)))
-                    .ExecuteAsync(async () => await httpClientResult());
+                    .ExecuteAsync(async () => await sendRequest());
 
                 if (!httpResponse.IsSuccessStatusCode)
                 {
@@ -319,14 +319,14 @@ namespace Notifications.SDK.Service
             using (var client = await GetBaseClientAsync())
 
             {
-                Func<Task<HttpResponseMessage>> httpClientResult = () => client.GetAsync($"/api/Notifications/DismissAll");
+                Func<Task<HttpResponseMessage>> sendRequest = () => client.GetAsync($"/api/Notifications/DismissAll");
 
                 var httpResponse = await Policy
                     .Handle<WebException>()
                     .Or<IOException>().Or<HttpRequestException>()
                     .WaitAndRetryAsync(RetryCount, retryAttempt =>
                     TimeSpan.FromSeconds(Math.Pow(2, retryAttempt)))
-                    .ExecuteAsync(async () => await httpClientResult());
+                    .ExecuteAsync(async () => await sendRequest());
 
                 if (!httpResponse.IsSuccessStatusCode)
                 {
