@@ -64,10 +64,10 @@ namespace FenviTra.Android.Activities.Editions
 
         private void GetData()
         {
-            var r = new ServiceApi().GetEditions();
+            var task = new ServiceApi().GetEditions();
 
-            r.HandleError(this);
-            r.OnSucess(this, response =>
+            task.HandleError(this);
+            task.OnSucess(this, response =>
             {
                 var editions = response.Result;
 
