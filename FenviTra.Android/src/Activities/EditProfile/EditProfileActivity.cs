@@ -59,10 +59,10 @@ namespace FenviTra.Android.Activities.EditProfile {
 					// unchanged email (already this user's) or an empty one skips it.
 					if (_user.Email != txtEmailAddress.Text && !string.IsNullOrEmpty(txtEmailAddress.Text)) {
 						new AuthenticationService().CheckForAccountAsync(txtEmailAddress.Text, false).HandleError(this).OnSucess(this, (response) => {
-							var response2 = response.Result;
+							var result = response.Result;
 							// The progress dialog is hidden on this path only; UpdateAndClose
 							// hides it after a successful save.
-							if (response2.AccountExists) {
+							if (result.AccountExists) {
 								this.HideProgressDialog();
 								new AlertDialog.Builder(this).SetTitle("Error").SetMessage("An account already exists with that email address.").SetPositiveButton("OK", (s2, e2) => { }).Show();
 							}
