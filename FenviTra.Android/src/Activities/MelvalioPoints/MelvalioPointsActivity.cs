@@ -44,9 +44,9 @@ namespace FenviTra.Android.Activities.MelvalioPoints
             task.OnSucess(this, response =>
             {
                 this.HideProgressDialog();
-                var purchase = response.Result;
+                var currentPoints = response.Result;
                 // The label shows the raw point count with no formatting.
-                lblMyPoints.Text = purchase.Points.ToString();
+                lblMyPoints.Text = currentPoints.Points.ToString();
             });
         }
 
