@@ -54,7 +54,7 @@ namespace FenviTra.Android.Activities.MelvalioPoints
         {
             rlGetMorePoints.Click += (sender, e) =>
             {
-                var currentUser = new AuthenticationService().GetCurrentAccessToken();
+                var token = new AuthenticationService().GetCurrentAccessToken();
 
                 var intent = new Intent(Intent.ActionView);
                 // The checkout page opens in an external viewer through ActionView, so the
