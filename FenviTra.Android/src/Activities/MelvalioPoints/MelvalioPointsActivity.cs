@@ -44,9 +44,9 @@ namespace FenviTra.Android.Activities.MelvalioPoints
             task.OnSucess(this, response =>
             {
                 this.HideProgressDialog();
-                var purchase = response.Result;
+                var currentPoints = response.Result;
                 // The label shows the raw point count with no formatting.
-                lblMyPoints.Text = purchase.Points.ToString();
+                lblMyPoints.Text = currentPoints.Points.ToString();
             });
         }
 
@@ -54,7 +54,7 @@ namespace FenviTra.Android.Activities.MelvalioPoints
         {
             rlGetMorePoints.Click += (sender, e) =>
             {
-                var currentUser = new AuthenticationService().GetCurrentAccessToken();
+                var token = new AuthenticationService().GetCurrentAccessToken();
 
                 var intent = new Intent(Intent.ActionView);
                 // The checkout page opens in an external viewer through ActionView, so the
