@@ -237,7 +237,7 @@ namespace FenviTra.Shared.Service
                }); ;
                 // The body is read before the status check because it serves as the error payload
                 // on failure and as the token response on success.
-                var error = await response.Content.ReadAsStringAsync();
+                var body = await response.Content.ReadAsStringAsync();
 
                 if (!response.IsSuccessStatusCode)
                 {
@@ -245,7 +245,7 @@ namespace FenviTra.Shared.Service
                     // first message of each field goes on its own line. For example,
                     // {"Email":["taken"],"Password":["short"]} gives "taken\nshort" after
                     // trimming.
-                    var errorObject = JsonConvert.DeserializeObject<JObject>(error);
+                    var errorObject = JsonConvert.DeserializeObject<JObject>(body);
                     var exceptionMessage = "";
                     foreach (var prop in errorObject)
                     {
@@ -256,7 +256,7 @@ namespace FenviTra.Shared.Service
                     throw new WebException(exceptionMessage);
                 }
 
-                results = JsonConvert.DeserializeObject<AccessTokenResponse>(error);
+                results = JsonConvert.DeserializeObject<AccessTokenResponse>(body);
             }
             else
             {
