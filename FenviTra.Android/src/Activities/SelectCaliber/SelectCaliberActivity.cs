@@ -56,8 +56,8 @@ namespace FenviTra.Android.Activities.SelectCaliber
 			// An empty string is passed when no "EditionId" has been saved.
 			var bulletGuideEdition = CrossSettings.Current.GetValueOrDefault("EditionId", "");
 
-			Task<List<CaliberRecord>> getSectionsByEdition = new ServiceApi(false).GetAllCalibers(bulletGuideEdition);
-			getSectionsByEdition.
+			Task<List<CaliberRecord>> getAllCalibers = new ServiceApi(false).GetAllCalibers(bulletGuideEdition);
+			getAllCalibers.
 				  HandleError(this)
 				 .OnSucess(this, (Task<List<CaliberRecord>> response) =>
 				 {
