@@ -124,8 +124,8 @@ namespace FenviTra.Android.Activities.SelectSection
 
 			// Reached both from OnCreate and after a handgun entry is tapped, which sets
 			// _selectedSection first so its Id is used here.
-			Task<List<BulletGuideListItem>> getSectionsByEdition = new ServiceApi(false).GetGroupedBulletGuideSection(_selectedSection.Id);
-			getSectionsByEdition.
+			Task<List<BulletGuideListItem>> getBulletGuideSections = new ServiceApi(false).GetGroupedBulletGuideSection(_selectedSection.Id);
+			getBulletGuideSections.
 				  HandleError(this)
 				 .OnSucess(this, (Task<List<BulletGuideListItem>> response) =>
 				 {
@@ -165,8 +165,8 @@ namespace FenviTra.Android.Activities.SelectSection
 		{   
 			ShowProgressDialog();
 
-			Task<List<CaliberMobileViewModel>> getSectionsByEdition = new ServiceApi(false).GetCaliberRecords(_selectedSection.Id);
-			getSectionsByEdition.
+			Task<List<CaliberMobileViewModel>> getReloadingDataSections = new ServiceApi(false).GetCaliberRecords(_selectedSection.Id);
+			getReloadingDataSections.
 				  HandleError(this)
 				 .OnSucess(this, (Task<List<CaliberMobileViewModel>> response) =>
 				 {
