@@ -37,11 +37,11 @@ namespace FenviTra.Android.Fragments.Errata
 
         public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
         {
-            var v = inflater.Inflate(Resource.Layout.Errata, null);
+            var view = inflater.Inflate(Resource.Layout.Errata, null);
 
-            this.PopulateViewProperties(v);
+            this.PopulateViewProperties(view);
 
-            return v;
+            return view;
         }
 
         public override void OnViewCreated(View view, Bundle savedInstanceState)
@@ -146,8 +146,8 @@ namespace FenviTra.Android.Fragments.Errata
                 // before the fragment is created and committed.
                 CrossSettings.Current.AddOrUpdateValue("CaliberId", _adapter.Items[e.Position].CaliberId);
 
-                var rowdatafrag = new ReloadingOverviewFragment();
-                FragmentManager.BeginTransaction().AddToBackStack("ReloadingData").Replace(Resource.Id.flContainer, rowdatafrag).Commit();
+                var fragment = new ReloadingOverviewFragment();
+                FragmentManager.BeginTransaction().AddToBackStack("ReloadingData").Replace(Resource.Id.flContainer, fragment).Commit();
             };
         }
 
@@ -159,8 +159,8 @@ namespace FenviTra.Android.Fragments.Errata
                 // visible when a filter was loaded.
                 CrossSettings.Current.AddOrUpdateValue("CaliberId", _caliberFilter.Id);
 
-                var rowdatafrag = new ReloadingOverviewFragment();
-                FragmentManager.BeginTransaction().AddToBackStack("ReloadingData").Replace(Resource.Id.flContainer, rowdatafrag).Commit();
+                var fragment = new ReloadingOverviewFragment();
+                FragmentManager.BeginTransaction().AddToBackStack("ReloadingData").Replace(Resource.Id.flContainer, fragment).Commit();
             };
         }
 
