@@ -116,11 +116,11 @@ namespace FenviTra.Android.Fragments.RangeLog
 
             if (_caliberFilter == null)
             {
-                var notesTask = new ServiceApi(false).GetAllRangeLogs();
+                var logsTask = new ServiceApi(false).GetAllRangeLogs();
 
-                notesTask.HandleError(ProgressDialogActivity);
+                logsTask.HandleError(ProgressDialogActivity);
 
-                notesTask.OnSucess(ProgressDialogActivity, response =>
+                logsTask.OnSucess(ProgressDialogActivity, response =>
                 {
                     var logs = response.Result;
                     ListSetup(logs);
@@ -140,12 +140,12 @@ namespace FenviTra.Android.Fragments.RangeLog
                 btnMenu.Visibility = ViewStates.Gone;
                 btnBack.Visibility = ViewStates.Visible;
 
-                var notesTask =
+                var logsTask =
                     new ServiceApi(false).GetRangeLogsByCaliber(_caliberFilter.Id);
 
-                notesTask.HandleError(ProgressDialogActivity);
+                logsTask.HandleError(ProgressDialogActivity);
 
-                notesTask.OnSucess(ProgressDialogActivity, response =>
+                logsTask.OnSucess(ProgressDialogActivity, response =>
                 {
                     var logs = response.Result;
                     ListSetup(logs);
