@@ -119,9 +119,9 @@ namespace FenviTra.Android.Fragments.Menu
             request.HandleError(ProgressDialogActivity, showError: true);
             request.OnSucess(ProgressDialogActivity, delegate (Task<Melvalio.Poco.Models.Catalog.EditionViewModel> response)
             {
-                var menuGroup = response.Result;
+                var edition = response.Result;
                 
-                lblEditionName.Text = menuGroup.Name;
+                lblEditionName.Text = edition.Name;
             });
         }
 
@@ -481,9 +481,9 @@ namespace FenviTra.Android.Fragments.Menu
         {
             if (name.Contains("("))
             {
-                string[] lblTitle = name.Split('(');
-                view.FindViewById<TextView>(Resource.Id.lblCaliber).Text = lblTitle[0];
-                view.FindViewById<TextView>(Resource.Id.lblCaliberNote).Text = ("(" + lblTitle[1]);
+                string[] nameParts = name.Split('(');
+                view.FindViewById<TextView>(Resource.Id.lblCaliber).Text = nameParts[0];
+                view.FindViewById<TextView>(Resource.Id.lblCaliberNote).Text = ("(" + nameParts[1]);
                 view.FindViewById<TextView>(Resource.Id.lblCaliberNote).Visibility = ViewStates.Visible;
             }
             else
