@@ -157,9 +157,9 @@ namespace FenviTra.Android.Fragments.BulletListing
 				// Opens the note popup only when the bullet has a note text.
 				view.FindViewById<LinearLayout>(Resource.Id.lvl_noteBack).Click += (sender, e) =>
 				{
-					var note = _adapter.Items[(int)view.Tag];
+					var bullet = _adapter.Items[(int)view.Tag];
 
-					if (!string.IsNullOrEmpty(note.Note))
+					if (!string.IsNullOrEmpty(bullet.Note))
 					{
 						var app = Activity.LayoutInflater.Inflate(Resource.Layout.bullet_note_popup_modal, null);
 						(app as ViewGroup).SetViewFont();
@@ -170,11 +170,11 @@ namespace FenviTra.Android.Fragments.BulletListing
 						// Create Dialog
 						var modal = builder.Create();
 
-						app.FindViewById<TextView>(Resource.Id.txtNote).Text = note.Note;
+						app.FindViewById<TextView>(Resource.Id.txtNote).Text = bullet.Note;
 
 						// Only notes mentioning this address become clickable; the click opens the
 						// fixed support page, not the text in the note.
-						if (note.Note.ToLower().Contains("melvalio.com/bc"))
+						if (bullet.Note.ToLower().Contains("melvalio.com/bc"))
 						{
 							app.FindViewById<TextView>(Resource.Id.txtNote).Click += (sender2, e2) =>
 							{
