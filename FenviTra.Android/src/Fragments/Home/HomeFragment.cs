@@ -375,11 +375,11 @@ namespace FenviTra.Android.Fragments.Home
 		{
 			btnQrScan.Click += async (sender, e) =>
 			   {
-				   var options = new MobileBarcodeScanner();
+				   var scanner = new MobileBarcodeScanner();
 
-				   options.TopText = ServiceApi.RedemptionText;
+				   scanner.TopText = ServiceApi.RedemptionText;
 
-				   var result = await options.Scan(Activity, new MobileBarcodeScanningOptions());
+				   var result = await scanner.Scan(Activity, new MobileBarcodeScanningOptions());
 
 				   HandleResult(result);
 			   };
