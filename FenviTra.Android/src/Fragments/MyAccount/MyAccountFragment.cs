@@ -91,58 +91,58 @@ namespace FenviTra.Android.Fragments.MyAccount
         {
             rlMyProfile.Click += (sender, e) =>
             {
-                Intent activity = new Intent(Activity, typeof(MyProfileActivity));
-                StartActivity(activity);
+                Intent intent = new Intent(Activity, typeof(MyProfileActivity));
+                StartActivity(intent);
             };
         }
         private void AddMyAddressesClick()
         {
             rlMyAddresses.Click += (sender, e) =>
             {
-                Intent activity = new Intent(Activity, typeof(MyAddressesActivity));
-                StartActivity(activity);
+                Intent intent = new Intent(Activity, typeof(MyAddressesActivity));
+                StartActivity(intent);
             };
         }
         private void AddUpdatePasswordClick()
         {
             rlUpdatePassword.Click += (sender, e) =>
             {
-                Intent activity = new Intent(Activity, typeof(UpdatePasswordActivity));
-                StartActivity(activity);
+                Intent intent = new Intent(Activity, typeof(UpdatePasswordActivity));
+                StartActivity(intent);
             };
         }
         private void AddMelvalioPointsClick()
         {
             rlMelvalioPoints.Click += (sender, e) =>
             {
-                Intent activity = new Intent(Activity, typeof(MelvalioPointsActivity));
-                StartActivity(activity);
+                Intent intent = new Intent(Activity, typeof(MelvalioPointsActivity));
+                StartActivity(intent);
             };
         }
         private void AddMyCartridgesClick()
         {
             rlMyCartridges.Click += (sender, e) =>
             {
-                Intent activity = new Intent(Activity, typeof(MyCartridgesActivity));
+                Intent intent = new Intent(Activity, typeof(MyCartridgesActivity));
                 // Request code 0 is matched in OnActivityResult, so cartridge selection must keep
                 // this code.
-                StartActivityForResult(activity, 0);
+                StartActivityForResult(intent, 0);
             };
         }
         private void AddPurchaseHistoryClick()
         {
             rlPurchaseHistory.Click += (sender, e) =>
             {
-                Intent activity = new Intent(Activity, typeof(PurchaseHistoryActivity));
-                StartActivity(activity);
+                Intent intent = new Intent(Activity, typeof(PurchaseHistoryActivity));
+                StartActivity(intent);
             };
         }
         private void AddSubscriptionClick()
         {
             rlSubscription.Click += (sender, e) =>
             {
-                Intent activity = new Intent(Activity, typeof(SubscriptionActivity));
-                StartActivity(activity);
+                Intent intent = new Intent(Activity, typeof(SubscriptionActivity));
+                StartActivity(intent);
             };
         }
         /// <summary>
