@@ -137,14 +137,14 @@ namespace FenviTra.Android
                 // MenuItemClick reads.
                 if (activity == null || activity.IsDestroyed)
                 {
-                    var resultIntent = TaskStackBuilder.Create(Application.Context);
-                    resultIntent.AddParentStack(Java.Lang.Class.FromType(typeof(MainActivity)));
+                    var stackBuilder = TaskStackBuilder.Create(Application.Context);
+                    stackBuilder.AddParentStack(Java.Lang.Class.FromType(typeof(MainActivity)));
 
                     var fragmentIntent = new Intent(Application.Context, typeof(MainActivity));
                     fragmentIntent.PutExtra("GoToNotifications", true);
-                    resultIntent.AddNextIntent(fragmentIntent);
+                    stackBuilder.AddNextIntent(fragmentIntent);
 
-                    resultIntent.StartActivities();
+                    stackBuilder.StartActivities();
                     return;
                 }
 
