@@ -248,7 +248,7 @@ namespace FenviTra.Android
         /// </summary>
         static readonly HttpClient _imageClient = new HttpClient();
 
-        public DownloaderResponse Load(global::Android.Net.Uri uri, int p1)
+        public DownloaderResponse Load(global::Android.Net.Uri uri, int networkPolicy)
         {
             // Blocks Picasso's worker thread until the stream opens. The response is flagged as
             // not cached, with length 0 meaning unknown.
