@@ -40,7 +40,7 @@ namespace FenviTra.Android.CustomViews
 			if (IsExpanded)
 			{
 				// HACK! TAKE THAT ANDROID!
-				var expandSpec = View.MeasureSpec.MakeMeasureSpec(16777215, MeasureSpecMode.AtMost);
+				var expandSpec = View.MeasureSpec.MakeMeasureSpec(MeasuredSizeMask, MeasureSpecMode.AtMost);
 				base.OnMeasure(widthMeasureSpec, expandSpec);
 
 				// Stores the measured height into the layout params so the parent keeps the full

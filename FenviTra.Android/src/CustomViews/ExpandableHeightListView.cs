@@ -39,7 +39,7 @@ namespace FenviTra.Android.CustomViews
 			if (IsExpanded)
 			{
                 // HACK! TAKE THAT ANDROID!
-                var expandSpec = View.MeasureSpec.MakeMeasureSpec(16777215, MeasureSpecMode.AtMost);
+                var expandSpec = View.MeasureSpec.MakeMeasureSpec(MeasuredSizeMask, MeasureSpecMode.AtMost);
 				base.OnMeasure(widthMeasureSpec, expandSpec);
 
 				// Pins the height into the layout params; this relies on LayoutParameters being

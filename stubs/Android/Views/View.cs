@@ -131,6 +131,8 @@ namespace Android.Views
 			public bool HasFocus { get; }
 		}
 
+		public const int MeasuredSizeMask = 0x00FFFFFF;
+
 		public static class MeasureSpec
 		{
 			public static int MakeMeasureSpec(int size, MeasureSpecMode mode) => (size & 0x3FFFFFFF) | (int)mode;
