@@ -279,8 +279,8 @@ namespace FenviTra.Android.Activities.ReloadingBullets
         private void CaluculateGridViewHeight()
         {
             var colunms = gvGrainBullets.NumColumns; ;
-            double lineNum = _adapter.Count;
-            var numItemsInLastLine = 0;
+            double itemCount = _adapter.Count;
+            var rowCount = 0;
             var maxHeight = 0;
 
             for (int i = 0; i < _adapter.Items.Count; i++)
@@ -298,10 +298,10 @@ namespace FenviTra.Android.Activities.ReloadingBullets
             }
             // When the item count is no more than the column count, there is one row, and the
             // height stays the single tallest item.
-            if (lineNum > colunms)
+            if (itemCount > colunms)
             {
-                numItemsInLastLine = (int)Math.Ceiling(lineNum / colunms);
-                maxHeight = maxHeight * numItemsInLastLine;
+                rowCount = (int)Math.Ceiling(itemCount / colunms);
+                maxHeight = maxHeight * rowCount;
             }
 
             var layParams = gvGrainBullets.LayoutParameters;
