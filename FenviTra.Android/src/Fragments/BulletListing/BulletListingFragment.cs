@@ -282,9 +282,9 @@ namespace FenviTra.Android.Fragments.BulletListing
 
 			// Hide all six icons first so a recycled row does not keep icons from a bullet with
 			// more applications.
-			foreach (var item2 in shootingAppImages)
+			foreach (var image in shootingAppImages)
 			{
-				item2.Visibility = ViewStates.Gone;
+				image.Visibility = ViewStates.Gone;
 			}
 
 			// Put applications
